@@ -120,8 +120,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
 			else
 				HideCoverGlass();
 
-            // Help is bound to KeyDown only. The other shortcuts use KeyEvent.None and fire only
-            // when the caller passes KeyEvent.None, since triggers match exactly.
+            // Help is bound to KeyDown explicitly; the other shortcuts take the default event, KeyDown too.
             Shortcuts.SetShortcut(Key.H, KeyEvent.KeyDown, playerViewModel.Help);
             Shortcuts.SetShortcut(ModifierKeys.Control, Key.F1, KeyEvent.KeyDown, playerViewModel.Help);
 
@@ -266,20 +265,20 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
 				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.LoadingPresentation:
 					ShowLoadingScreen();
 					break;
-				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.Error404:
+				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.PresentationNotAvailable:
 					// Error states drop the loading screen at once, without a fade.
 					HideLoadingScreen(false);
 					ShowBlockedPresentationScreen(strings.ContentNotFoundMessage);
 					break;
-				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.Error401:
+				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.NotAuthorized:
 					HideLoadingScreen(false);
 					ShowBlockedPresentationScreen(strings.NotAuthorizedMessage);
 					break;
-				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.Error429:
+				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.ConnectionLimitExceeded:
 					HideLoadingScreen(false);
 					ShowBlockedPresentationScreen(strings.ConnectionLimitReachedMessage);
 					break;
-				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.ControlsEnabled:
+				case ValvaVel.Torrotec.SilverlightPlayer.Core.ApplicationState.Ready:
 					// Releases the count taken at Initializing. The glass stays if the cover still
 					// holds its own count.
 					HideLoadingScreen(true);

@@ -10,7 +10,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
     {
         /// <summary>
         /// Lookup key. Default struct equality compares all three fields, so a trigger matches only
-        /// the exact modifiers, key and event. KeyEvent.None is a value of its own, not a wildcard.
+        /// the exact modifiers, key and event. Without an event, KeyDown is meant.
         /// </summary>
         public struct KeyboardTrigger
         {
@@ -19,9 +19,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
             KeyEvent keyEvent;
 
             /// <summary>
-            /// Single-key triggers use no modifiers and KeyEvent.None.
+            /// Single-key triggers use no modifiers and KeyEvent.KeyDown.
             /// </summary>
-            public KeyboardTrigger(Key key) : this(ModifierKeys.None, key, KeyEvent.None)
+            public KeyboardTrigger(Key key) : this(ModifierKeys.None, key, KeyEvent.KeyDown)
             {
 
             }
@@ -82,7 +82,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
 
         public void SetShortcut(ModifierKeys modifiers, Key key, Action action)
         {
-            SetShortcut(modifiers, key, KeyEvent.None, action);
+            SetShortcut(modifiers, key, KeyEvent.KeyDown, action);
         }
 
         public void SetShortcut(ModifierKeys modifiers, Key key, KeyEvent keyEvent, Action action)
@@ -93,7 +93,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
 
         public void SetShortcut(Key key, ICommand command)
         {
-            SetShortcut(ModifierKeys.None, key, KeyEvent.None, command);
+            SetShortcut(ModifierKeys.None, key, KeyEvent.KeyDown, command);
         }
 
         public void SetShortcut(Key key, KeyEvent keyEvent, ICommand command)
@@ -103,7 +103,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
 
         public void SetShortcut(ModifierKeys modifiers, Key key, ICommand command)
         {
-            SetShortcut(modifiers, key, KeyEvent.None, command);
+            SetShortcut(modifiers, key, KeyEvent.KeyDown, command);
         }
 
         public void SetShortcut(ModifierKeys modifiers, Key key, KeyEvent keyEvent, ICommand command)

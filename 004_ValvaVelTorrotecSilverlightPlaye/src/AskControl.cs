@@ -285,7 +285,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 
             // When playing, the time is re-ticked and refreshed to the current Position. Otherwise
             // the time box keeps whatever it last held.
-            if (PlayStatus == PresentationPlayStatus.Playing)
+            if (PlayStatus == PresentationPlayStatus.OnDemand)
             {
                 EnableTimeCheckBox.IsChecked = true;
                 TimeBox.Text = FormatTime(Position);
@@ -301,7 +301,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 
             // Starting playback always re-ticks the time box and overwrites any typed time with
             // the current Position.
-            if (PlayStatus == PresentationPlayStatus.Playing)
+            if (PlayStatus == PresentationPlayStatus.OnDemand)
             {
                 EnableTimeCheckBox.IsEnabled = true;
                 EnableTimeCheckBox.IsChecked = true;

@@ -312,7 +312,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             ToBox.Text = string.Empty;
 
             // While the presentation plays, the start time defaults to the current position.
-            if (PlayStatus == PresentationPlayStatus.Playing)
+            if (PlayStatus == PresentationPlayStatus.OnDemand)
             {
                 EnableTimeCheckBox.IsChecked = true;
                 TimeBox.Text = FormatTime(Position);
@@ -340,7 +340,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
         {
             if (!wereTemplatePartsLoaded) return;
 
-            if (PlayStatus == PresentationPlayStatus.Playing)
+            if (PlayStatus == PresentationPlayStatus.OnDemand)
             {
                 EnableTimeCheckBox.IsEnabled = true;
                 // Setting IsChecked may raise Checked, which rewrites the link before TimeBox.Text

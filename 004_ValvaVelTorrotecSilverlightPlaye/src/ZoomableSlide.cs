@@ -4,10 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using ValvaVel.Torrotec.SilverlightPlayer.Core;
 using ValvaVel.Silverlight.Core.Graphics;
-using ValvaVel.Silverlight.Core.Logging;
-using ValvaVel.Silverlight.Core.Tasks;
-using ValvaVel.Silverlight.Core.Threading;
-using ValvaVel.Silverlight.Media;
 using BitmapSource = System.Windows.Media.Imaging.BitmapSource;
 using Image = System.Windows.Controls.Image;
 

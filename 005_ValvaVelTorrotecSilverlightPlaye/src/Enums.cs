@@ -22,8 +22,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
     public enum ContentArea
     {
-        Slide,
-        Video
+        Presentation,
+        Media
     }
 
     public enum InfoPanelTab
@@ -58,11 +58,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
     public enum PipPosition
     {
-        BottomRight,
-        BottomLeft,
-        TopLeft,
-        TopRight,
-        Hidden
+        LowerRight,
+        LowerLeft,
+        UpperLeft,
+        UpperRight,
+        Off
     }
 
     /// <summary>

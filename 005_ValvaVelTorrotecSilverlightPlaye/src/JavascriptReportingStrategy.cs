@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Browser;
 namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 {
-    public class JavascriptReportingStrategy : IReportingStrategy
+    public class JavascriptReportingStrategy
     {
         public JavascriptReportingStrategy()
         {

@@ -1173,7 +1173,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         {
             if (playerApp.InteractivityEnabled && playerApp.PollsUri != null)
             {
-                PopupHelper.LaunchPopUp(playerApp.PollsUri, "Polls", 600, 450, true);
+                PopupHelper.LaunchPopUp(playerApp.PollsUri, "Polls", 600, 450, true, false);
             }
         }
 

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Microsoft.Web.Media.SmoothStreaming;
 using ValvaVel.Silverlight.Core;
 using Timer = ValvaVel.Silverlight.Core.Timer;
+using ITimer = ValvaVel.Silverlight.Core.ITimer;
 
 namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 {
@@ -354,11 +355,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         }
 
         /// <summary>
-        /// For analytics purposes, we need to know the last time that playback began.
+        /// For analytics purposes, we need to know the last time that playback began (in seconds).
         /// </summary>
         public double? LastStartPosition
         {
-            get { return lastStartTime; }
+            get { return lastStartTime / 1000.0; }
         }
 
         public Uri CurrentSlide

@@ -37,8 +37,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         [WebArgument]
         public bool? AutoStart { get; set; }
 
+        /// <summary>
+        /// In milliseconds; -1 when not given, so the player resumes from the bookmark.
+        /// </summary>
         [WebArgument]
-        public int PlayFrom { get; set; }
+        public int PlayFrom { get; set; } = -1;
 
         [WebArgument]
         public int Duration { get; set; }

@@ -146,8 +146,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             {
                 return;
             }
-            Shortcuts.SetShortcut(Key.P, KeyEvent.Press, playerViewModel.ShowPolls);
-            Shortcuts.SetShortcut(Key.A, KeyEvent.Press, playerViewModel.ToggleAsk);
+            Shortcuts.SetShortcut(Key.P, KeyEvent.KeyDown, playerViewModel.ShowPolls);
+            Shortcuts.SetShortcut(Key.A, KeyEvent.KeyDown, playerViewModel.ToggleAsk);
             Shortcuts.SetShortcut(Key.E, playerViewModel.ToggleShare);
             Shortcuts.SetShortcut(Key.I, new DelegateCommand(ToggleInformationIfEnabled));
             Shortcuts.SetShortcut(Key.C, playerViewModel.ToggleChapters);

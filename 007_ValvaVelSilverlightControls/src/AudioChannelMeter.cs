@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using ValvaVel.Silverlight.Core;
 using ValvaVel.Silverlight.Core.Animation;
-using ValvaVel.Silverlight.Core.Extensions;
 
 namespace ValvaVel.Silverlight.Controls
 {

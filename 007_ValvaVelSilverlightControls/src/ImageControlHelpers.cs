@@ -13,6 +13,11 @@ namespace ValvaVel.Silverlight.Controls
     /// </summary>
     public class ImageControlHelpers
     {
+        /// <summary>
+        /// Seconds of a slow cross-fade, as a thumbnail uses when it shows a new slide.
+        /// </summary>
+        public const double AnimationTimeLong = 0.5;
+
         public static void SwitchImage(Image imageNew, Image imagePrev, ImageSource source, double transitionDuration)
         {
             DoubleAnimationHelper.Interpolator interpolator = new DoubleAnimationHelper.Interpolator(DoubleAnimationHelper.LinearInterpolation);

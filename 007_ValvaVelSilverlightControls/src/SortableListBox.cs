@@ -354,7 +354,7 @@ namespace ValvaVel.Silverlight.Controls
         /// </summary>
         private FrameworkElement GetCollidingElement(MouseEventArgs e)
         {
-            IEnumerable<FrameworkElement> intersectingElements = VisualTreeHelper.FindElementsInHostCoordinates(e.GetPosition(null), this);
+            IEnumerable<UIElement> intersectingElements = VisualTreeHelper.FindElementsInHostCoordinates(e.GetPosition(null), this);
             foreach (FrameworkElement element in intersectingElements)
             {
                 if (element is ListBoxItem && element != dragContainer && element != mouseOverContainer)

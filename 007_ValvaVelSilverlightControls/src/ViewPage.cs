@@ -42,6 +42,8 @@ namespace ValvaVel.Silverlight.Controls
             if (handler != null) { handler(this, args); }
         }
 
+        public virtual void OptionsLoaded() { }
+
         bool IView.Focus()
         {
             return this.Focus();

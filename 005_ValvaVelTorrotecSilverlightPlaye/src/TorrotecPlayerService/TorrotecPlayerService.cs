@@ -6,72 +6,6 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://valvavel.com/", ConfigurationName="TorrotecPlayerService")]
-    public interface ITorrotecPlayerService {
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/Test", ReplyAction="http://valvavel.com/ITorrotecPlayerService/TestResponse")]
-        System.IAsyncResult BeginTest(string inString, System.AsyncCallback callback, object asyncState);
-        
-        string EndTest(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/ReportMediaOpen", ReplyAction="http://valvavel.com/ITorrotecPlayerService/ReportMediaOpenResponse")]
-        System.IAsyncResult BeginReportMediaOpen(string playbackTicket, string playerType, string mediaPlayerType, bool embeddedPlayer, System.AsyncCallback callback, object asyncState);
-        
-        void EndReportMediaOpen(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/ReportState", ReplyAction="http://valvavel.com/ITorrotecPlayerService/ReportStateResponse")]
-        System.IAsyncResult BeginReportState(string playbackTicket, string playerState, System.AsyncCallback callback, object asyncState);
-        
-        void EndReportState(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/ReportMediaView", ReplyAction="http://valvavel.com/ITorrotecPlayerService/ReportMediaViewResponse")]
-        System.IAsyncResult BeginReportMediaView(string playbackTicket, int startTime, int duration, System.AsyncCallback callback, object asyncState);
-        
-        void EndReportMediaView(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/GeneratePlaybackTicket", ReplyAction="http://valvavel.com/ITorrotecPlayerService/GeneratePlaybackTicketResponse")]
-        System.IAsyncResult BeginGeneratePlaybackTicket(string id, string userTicket, string authTicket, string urlReferrer, System.AsyncCallback callback, object asyncState);
-        
-        ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.PlayBackTicketResult EndGeneratePlaybackTicket(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/GetPlayerOptions", ReplyAction="http://valvavel.com/ITorrotecPlayerService/GetPlayerOptionsResponse")]
-        System.IAsyncResult BeginGetPlayerOptions(string id, string commaSeparatedKeys, System.AsyncCallback callback, object asyncState);
-        
-        System.Collections.Generic.List<ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.SerializableKeyValuePair> EndGetPlayerOptions(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/GetLiveStatus", ReplyAction="http://valvavel.com/ITorrotecPlayerService/GetLiveStatusResponse")]
-        System.IAsyncResult BeginGetLiveStatus(string playbackTicket, string presentationId, System.AsyncCallback callback, object asyncState);
-        
-        ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.LiveStatus EndGetLiveStatus(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/GetLiveEvents", ReplyAction="http://valvavel.com/ITorrotecPlayerService/GetLiveEventsResponse")]
-        System.IAsyncResult BeginGetLiveEvents(string playbackTicket, int sinceTimeInMs, int currentTimeInMs, System.AsyncCallback callback, object asyncState);
-        
-        System.Collections.Generic.List<ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.TimelineEvent> EndGetLiveEvents(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/SendQuestion", ReplyAction="http://valvavel.com/ITorrotecPlayerService/SendQuestionResponse")]
-        System.IAsyncResult BeginSendQuestion(string playbackTicketId, ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.Question question, System.AsyncCallback callback, object asyncState);
-        
-        ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.SubmissionResponse EndSendQuestion(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/GetInvite", ReplyAction="http://valvavel.com/ITorrotecPlayerService/GetInviteResponse")]
-        System.IAsyncResult BeginGetInvite(string playbackTicketId, System.AsyncCallback callback, object asyncState);
-        
-        ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.EmailMessage EndGetInvite(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/SendInvite", ReplyAction="http://valvavel.com/ITorrotecPlayerService/SendInviteResponse")]
-        System.IAsyncResult BeginSendInvite(string playbackTicketId, ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.EmailMessage invite, System.AsyncCallback callback, object asyncState);
-        
-        ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.SubmissionResponse EndSendInvite(System.IAsyncResult result);
-        
-        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://valvavel.com/ITorrotecPlayerService/SearchSlideText", ReplyAction="http://valvavel.com/ITorrotecPlayerService/SearchSlideTextResponse")]
-        System.IAsyncResult BeginSearchSlideText(string playbackTicketId, string searchTerm, System.AsyncCallback callback, object asyncState);
-        
-        ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.SearchableTextResponse EndSearchSlideText(System.IAsyncResult result);
-    }
-    
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface ITorrotecPlayerServiceChannel : ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService.ITorrotecPlayerService, System.ServiceModel.IClientChannel {
     }
     
@@ -164,18 +98,6 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService {
         private System.Threading.SendOrPostCallback onCloseCompletedDelegate;
         
         public TorrotecPlayerServiceClient() {
-        }
-        
-        public TorrotecPlayerServiceClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public TorrotecPlayerServiceClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public TorrotecPlayerServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
         }
         
         public TorrotecPlayerServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 

@@ -70,9 +70,13 @@ namespace System.Windows.Controls
                 return false;
             templateRoot = Template.LoadContent(this);
             AddTreeChild(templateRoot);
+            OnTemplateApplied();
             OnApplyTemplate();
             return true;
         }
+
+        /// <summary>Runs after the template's tree joined the control, before OnApplyTemplate (presenters connect here).</summary>
+        internal virtual void OnTemplateApplied() { }
 
         void ApplyStyle()
         {
@@ -149,7 +153,7 @@ namespace System.Windows.Controls
     }
 
     [ContentProperty("Content")]
-    public class ContentControl : Control
+    public partial class ContentControl : Control
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ContentControl), new PropertyMetadata(null, (d, e) => ((ContentControl)d).ContentChanged(e.OldValue, e.NewValue)));
         public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentControl), null);
@@ -165,6 +169,8 @@ namespace System.Windows.Controls
         {
             foreach (UIElement child in base.TreeChildren())
                 yield return child;
+            if (implicitPresenter != null)
+                yield return implicitPresenter;
             if (Content is UIElement element && element.parent == this)
                 yield return element;
         }
@@ -173,7 +179,7 @@ namespace System.Windows.Controls
         {
             if (oldContent is UIElement oldElement)
                 RemoveTreeChild(oldElement);
-            if (newContent is UIElement newElement && newElement.parent == null)
+            if (!PresentContent() && newContent is UIElement newElement && newElement.parent == null)
                 AddTreeChild(newElement);
             OnContentChanged(oldContent, newContent);
         }

@@ -35,13 +35,13 @@ namespace System.Windows.Threading
 
         public TimeSpan Interval { get; set; }
 
-        public bool IsEnabled => scheduled != null;
+        public bool IsEnabled => scheduled != null && HostClock.IsScheduled(scheduled);
 
         public event EventHandler Tick;
 
         public void Start()
         {
-            if (scheduled != null)
+            if (IsEnabled)
                 return;
             Schedule();
         }
@@ -115,6 +115,12 @@ namespace System.Windows.Threading
                 timers.Add(timer);
             }
             return timer;
+        }
+
+        internal static bool IsScheduled(Timer timer)
+        {
+            lock (gate)
+                return timers.Contains(timer);
         }
 
         internal static void Cancel(Timer timer)

@@ -272,6 +272,15 @@ namespace System.Windows
         /// <summary>Raised when the effective DataContext changes (stand-in hook for bindings).</summary>
         internal event EventHandler DataContextChangedInternal;
 
+        /// <summary>Raised when the element gets or loses its parent (stand-in hook for bindings).</summary>
+        internal event EventHandler ParentChangedInternal;
+
+        internal override void OnParentChanged()
+        {
+            base.OnParentChanged();
+            ParentChangedInternal?.Invoke(this, EventArgs.Empty);
+        }
+
         internal override void OnJoinedLiveTree()
         {
             Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });

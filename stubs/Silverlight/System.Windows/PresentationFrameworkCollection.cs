@@ -15,6 +15,9 @@ namespace System.Windows
         internal virtual void OnAdded(T item) { }
         internal virtual void OnRemoved(T item) { }
 
+        /// <summary>Called before every change; a read-only view (ItemCollection over ItemsSource) throws here.</summary>
+        internal virtual void CheckWritable() { }
+
         public int Count => items.Count;
         public bool IsReadOnly => false;
 
@@ -23,6 +26,7 @@ namespace System.Windows
             get => items[index];
             set
             {
+                CheckWritable();
                 T old = items[index];
                 OnRemoved(old);
                 items[index] = value;
@@ -37,6 +41,7 @@ namespace System.Windows
         {
             if (item == null)
                 throw new ArgumentNullException(nameof(item));
+            CheckWritable();
             items.Insert(index, item);
             OnAdded(item);
             CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
@@ -53,6 +58,7 @@ namespace System.Windows
 
         public void RemoveAt(int index)
         {
+            CheckWritable();
             T item = items[index];
             items.RemoveAt(index);
             OnRemoved(item);
@@ -61,6 +67,7 @@ namespace System.Windows
 
         public void Clear()
         {
+            CheckWritable();
             var old = items.ToArray();
             items.Clear();
             foreach (T item in old)
