@@ -1,0 +1,148 @@
+// Stand-in for the Silverlight browser plug-in: what it draws, as text. Walks the live element tree
+// (the root visual, templates, content, open popups), finds elements by name, and prints each element
+// with its type, name, the texts, sources and values it shows, its visibility and its current visual
+// states; a collapsed element is marked and its branch left out, as nothing of it is drawn.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Microsoft.Web.Media.SmoothStreaming;
+
+namespace SilverlightHost
+{
+    internal static class ElementTree
+    {
+        /// <summary>The elements named <paramref name="name"/> under the roots, shown ones first.</summary>
+        internal static List<FrameworkElement> FindAll(IEnumerable<UIElement> roots, string name)
+        {
+            var shown = new List<FrameworkElement>();
+            var hidden = new List<FrameworkElement>();
+            foreach (UIElement root in roots)
+                Collect(root, name, false, shown, hidden);
+            return shown.Concat(hidden).ToList();
+        }
+
+        static void Collect(UIElement element, string name, bool inCollapsed, List<FrameworkElement> shown, List<FrameworkElement> hidden)
+        {
+            inCollapsed |= element.Visibility == Visibility.Collapsed;
+            if (element is FrameworkElement fe && fe.Name == name)
+                (inCollapsed ? hidden : shown).Add(fe);
+            foreach (UIElement child in element.TreeChildren().ToList())
+                Collect(child, name, inCollapsed, shown, hidden);
+        }
+
+        /// <summary>True when the element and all its ancestors are visible (it could be hit by the pointer).</summary>
+        internal static bool IsShown(UIElement element)
+        {
+            for (UIElement e = element; e != null; e = e.parent as UIElement)
+                if (e.Visibility == Visibility.Collapsed)
+                    return false;
+            return true;
+        }
+
+        internal static void Print(UIElement element, StringBuilder output, int depth)
+        {
+            output.Append(' ', depth * 2).Append(Describe(element));
+            if (element.Visibility == Visibility.Collapsed)
+            {
+                output.AppendLine(" [Collapsed]");
+                return;
+            }
+            output.AppendLine();
+            foreach (UIElement child in element.TreeChildren().ToList())
+                Print(child, output, depth + 1);
+        }
+
+        static string Describe(UIElement element)
+        {
+            var line = new StringBuilder(element.GetType().Name);
+            var fe = element as FrameworkElement;
+            if (!string.IsNullOrEmpty(fe?.Name))
+                line.Append(" \"").Append(fe.Name).Append('"');
+            switch (element)
+            {
+                case TextBlock textBlock:
+                    Add(line, "text", Quote(textBlock.Text));
+                    break;
+                case TextBox textBox:
+                    Add(line, "text", Quote(textBox.Text));
+                    break;
+                case PasswordBox passwordBox:
+                    Add(line, "password", new string('*', passwordBox.Password.Length));
+                    break;
+                case Image image:
+                    Add(line, "source", Source(image.Source));
+                    break;
+                case MediaElement media:
+                    Add(line, "source", media.Source?.ToString());
+                    AddMedia(line, media.CurrentState, media.Position, media.NaturalDuration);
+                    break;
+                case SmoothStreamingMediaElement smooth:
+                    Add(line, "source", smooth.SmoothStreamingSource?.ToString());
+                    AddMedia(line, smooth.CurrentState, smooth.Position, smooth.NaturalDuration);
+                    break;
+                case Popup popup:
+                    Add(line, "open", popup.IsOpen ? "true" : "false");
+                    break;
+            }
+            if (element is ContentControl contentControl && IsText(contentControl.Content))
+                Add(line, "content", Quote(Convert.ToString(contentControl.Content, CultureInfo.InvariantCulture)));
+            if (element is ToggleButton toggle)
+                Add(line, "checked", toggle.IsChecked?.ToString().ToLowerInvariant() ?? "null");
+            if (element is RangeBase range)
+                Add(line, "value", Number(range.Value) + " of " + Number(range.Minimum) + ".." + Number(range.Maximum));
+            if (element is Selector selector)
+                Add(line, "selected", selector.SelectedIndex.ToString(CultureInfo.InvariantCulture));
+            if (element is Control control && !control.IsEnabled)
+                line.Append(" [disabled]");
+            if (element.Opacity == 0)
+                line.Append(" [transparent]");
+            if (FocusManager.GetFocusedElement() == element)
+                line.Append(" [focused]");
+            if (fe != null)
+            {
+                var states = VisualStateManager.GetCurrentStateNames(fe).ToList();
+                if (states.Count > 0)
+                    Add(line, "states", string.Join(",", states));
+            }
+            return line.ToString();
+        }
+
+        static void AddMedia(StringBuilder line, MediaElementState state, TimeSpan position, Duration duration)
+        {
+            Add(line, "state", state.ToString());
+            Add(line, "position", Number(position.TotalSeconds) + "s");
+            if (duration.HasTimeSpan)
+                Add(line, "duration", Number(duration.TimeSpan.TotalSeconds) + "s");
+        }
+
+        static string Source(ImageSource source)
+        {
+            switch (source)
+            {
+                case null: return null;
+                case BitmapImage bitmap: return bitmap.UriSource?.ToString();
+                default: return source.GetType().Name;
+            }
+        }
+
+        static bool IsText(object content) => content is string || (content != null && content.GetType().IsPrimitive);
+
+        static void Add(StringBuilder line, string key, string value)
+        {
+            if (value != null)
+                line.Append(' ').Append(key).Append('=').Append(value);
+        }
+
+        internal static string Number(double value) => Math.Round(value, 3).ToString(CultureInfo.InvariantCulture);
+
+        static string Quote(string text) => HostPage.Format(text ?? string.Empty);
+    }
+}
