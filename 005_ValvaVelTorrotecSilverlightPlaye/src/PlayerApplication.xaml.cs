@@ -1307,13 +1307,13 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
                     switch (attrib.Category)
                     {
-                        case ViewOptionAttribute.OptionCategory.Url:
+                        case ViewOptionAttribute.OptionCategory.Uri:
                             // A relative value is resolved against the server root. An absolute
                             // URI is kept as is, and the property receives a string, not a Uri.
                             optionProperty.SetValue(opts, new Uri(PlayerApplicationHelper.GetServerRoot(), val).ToString(), null);
                             break;
 
-                        case ViewOptionAttribute.OptionCategory.Double:
+                        case ViewOptionAttribute.OptionCategory.Number:
                             // Double.Parse uses the current culture, so the decimal separator
                             // depends on the viewer's locale.
                             optionProperty.SetValue(opts, Double.Parse(val), null);
@@ -1348,7 +1348,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                             optionProperty.SetValue(opts, Boolean.Parse(val), null);
                             break;
 
-                        case ViewOptionAttribute.OptionCategory.Ratio:
+                        case ViewOptionAttribute.OptionCategory.AspectRatio:
                             var ratioStr = val.Split(':');
                             // A ratio without exactly one colon is ignored, and the option keeps
                             // its value.
@@ -1366,7 +1366,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                             optionProperty.SetValue(opts, ratio, null);
                             break;
 
-                        case ViewOptionAttribute.OptionCategory.Enum:
+                        case ViewOptionAttribute.OptionCategory.Enumeration:
                             // The enum name is matched case-sensitively, because the ignore-case
                             // argument is false.
                             var enumValue = Enum.Parse(optionProperty.PropertyType, val, false);

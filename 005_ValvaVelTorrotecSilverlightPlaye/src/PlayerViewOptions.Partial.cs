@@ -21,7 +21,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         private string xapName = "standard";
         private bool enableSearch = true;
 
-        [ViewOption("DefaultSlide", ViewOptionAttribute.OptionCategory.General)]
+        [ViewOption("DefaultSlide", ViewOptionAttribute.OptionCategory.Image)]
         public virtual string DefaultSlide
         {
             get { return defaultSlide; }
@@ -36,7 +36,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             }
         }
 
-        [ViewOption("WaitingForPresentationSlide", ViewOptionAttribute.OptionCategory.General)]
+        [ViewOption("WaitingForPresentationSlide", ViewOptionAttribute.OptionCategory.Image)]
         public virtual string WaitingForPresentationSlide
         {
             get { return waitingForPresentationSlide; }
@@ -50,7 +50,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             }
         }
 
-        [ViewOption("PresentationEndedSlide", ViewOptionAttribute.OptionCategory.General)]
+        [ViewOption("PresentationEndedSlide", ViewOptionAttribute.OptionCategory.Image)]
         public virtual string PresentationEndedSlide
         {
             get { return presentationEndedSlide; }
@@ -64,7 +64,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             }
         }
 
-        [ViewOption("VideoThumb", ViewOptionAttribute.OptionCategory.General)]
+        [ViewOption("VideoThumb", ViewOptionAttribute.OptionCategory.Image)]
         public virtual string VideoThumb
         {
             get { return videoThumb; }
@@ -82,7 +82,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         /// Compared with exact double equality; 1.3333 and 4.0/3 count as different and raise a
         /// change.
         /// </summary>
-        [ViewOption("SlideAspect", ViewOptionAttribute.OptionCategory.Layout)]
+        [ViewOption("SlideAspect", ViewOptionAttribute.OptionCategory.AspectRatio)]
         public virtual double SlideAspect
         {
             get { return slideAspect; }
@@ -99,7 +99,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         /// <summary>
         /// Same 4:3 default and exact-equality change check as SlideAspect.
         /// </summary>
-        [ViewOption("VideoAspect", ViewOptionAttribute.OptionCategory.Layout)]
+        [ViewOption("VideoAspect", ViewOptionAttribute.OptionCategory.AspectRatio)]
         public virtual double VideoAspect
         {
             get { return videoAspect; }
@@ -117,7 +117,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         /// Unlike the properties above, this notifies on every set, even when the value is
         /// unchanged.
         /// </summary>
-        [ViewOption("XapName", ViewOptionAttribute.OptionCategory.URL)]
+        [ViewOption("XapName", ViewOptionAttribute.OptionCategory.Uri)]
         public virtual string XapName
         {
             get { return xapName; }
@@ -127,7 +127,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         /// <summary>
         /// Defaults to true; like XapName it notifies on every assignment.
         /// </summary>
-        [ViewOption("EnableSearch", ViewOptionAttribute.OptionCategory.UIControls)]
+        [ViewOption("EnableSearch", ViewOptionAttribute.OptionCategory.Boolean)]
         public virtual bool EnableSearch
         {
             get { return enableSearch; }

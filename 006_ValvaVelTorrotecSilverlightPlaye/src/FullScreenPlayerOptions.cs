@@ -29,7 +29,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
         bool showSlideNavigation = true;
         PipPosition pipPosition;
 
-        [ViewOption("FullScreenBannerUri", ViewOptionAttribute.OptionCategory.Banner)]
+        [ViewOption("FullScreenBannerUri", ViewOptionAttribute.OptionCategory.Uri)]
         public virtual string FullScreenBannerUri
         {
             get
@@ -46,7 +46,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("FullScreenBanner", ViewOptionAttribute.OptionCategory.Webcast)]
+        [ViewOption("FullScreenBanner", ViewOptionAttribute.OptionCategory.Image)]
         public virtual string FullScreenBanner
         {
             get
@@ -63,7 +63,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("DefaultPresenterImage", ViewOptionAttribute.OptionCategory.Webcast)]
+        [ViewOption("DefaultPresenterImage", ViewOptionAttribute.OptionCategory.Image)]
         public virtual string DefaultPresenterImage
         {
             get
@@ -80,7 +80,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("VideoPosition", ViewOptionAttribute.OptionCategory.ApplicationChrome)]
+        [ViewOption("VideoPosition", ViewOptionAttribute.OptionCategory.Enumeration)]
         public virtual RightOrLeft VideoPosition
         {
             get { return videoPosition; }
@@ -94,7 +94,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("EnableReflection", ViewOptionAttribute.OptionCategory.FileInformation)]
+        [ViewOption("EnableReflection", ViewOptionAttribute.OptionCategory.Boolean)]
         public virtual bool EnableReflection
         {
             get
@@ -111,7 +111,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("EnableMibenexBranding", ViewOptionAttribute.OptionCategory.FileInformation)]
+        [ViewOption("EnableMibenexBranding", ViewOptionAttribute.OptionCategory.Boolean)]
         public virtual bool EnableMibenexBranding
         {
             get
@@ -128,7 +128,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("EnablePresentationInfo", ViewOptionAttribute.OptionCategory.FileInformation)]
+        [ViewOption("EnablePresentationInfo", ViewOptionAttribute.OptionCategory.Boolean)]
         public virtual bool EnablePresentationInfo
         {
             get { return enablePresentationInfo; }
@@ -142,7 +142,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("FullInitialLayout", ViewOptionAttribute.OptionCategory.ApplicationChrome)]
+        [ViewOption("FullInitialLayout", ViewOptionAttribute.OptionCategory.Enumeration)]
         public virtual ViewLayout FullInitialLayout
         {
             get { return initialLayout; }
@@ -156,7 +156,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("PrimaryContent", ViewOptionAttribute.OptionCategory.ApplicationChrome)]
+        [ViewOption("PrimaryContent", ViewOptionAttribute.OptionCategory.Enumeration)]
         public virtual ContentArea PrimaryContent
         {
             get { return primaryContent; }
@@ -170,7 +170,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("AllowLayoutAdjustment", ViewOptionAttribute.OptionCategory.FileInformation)]
+        [ViewOption("AllowLayoutAdjustment", ViewOptionAttribute.OptionCategory.Boolean)]
         public virtual bool AllowLayoutAdjustment
         {
             get { return allowLayoutAdjustment; }
@@ -184,7 +184,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        [ViewOption("ShowSlideNavigation", ViewOptionAttribute.OptionCategory.FileInformation)]
+        [ViewOption("ShowSlideNavigation", ViewOptionAttribute.OptionCategory.Boolean)]
         public virtual bool ShowSlideNavigation
         {
             get { return showSlideNavigation; }
@@ -202,7 +202,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
         /// Setting PipPosition also rewrites VideoPosition and FullInitialLayout. The derivation
         /// runs on every set, even when the value is unchanged.
         /// </summary>
-        [ViewOption("PipPosition", ViewOptionAttribute.OptionCategory.ApplicationChrome)]
+        [ViewOption("PipPosition", ViewOptionAttribute.OptionCategory.Enumeration)]
         public virtual PipPosition PipPosition
         {
             get { return pipPosition; }

@@ -39,21 +39,7 @@ namespace ValvaVel.Silverlight.Core
             Number,
             Boolean,
             AspectRatio,
-            Enumeration,
-            // Value kinds that the player converts a loaded option value by.
-            Url,
-            Double,
-            Ratio,
-            Enum,
-            // Groups of options, whose values are kept as the text given.
-            General,
-            Layout,
-            URL,
-            UIControls,
-            Banner,
-            Webcast,
-            ApplicationChrome,
-            FileInformation
+            Enumeration
         }
 
         /// <summary>

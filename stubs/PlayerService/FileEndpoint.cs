@@ -92,7 +92,7 @@ namespace PlayerService
 
         private string Manifest(string file, string id, Uri address)
         {
-            XDocument doc = XDocument.Load(file);
+            XDocument doc = XDocument.Load(file, LoadOptions.PreserveWhitespace);
             XElement root = doc.Root;
             foreach (XElement location in root.Elements("VideoStreams").Elements("VideoStream").Elements("Location"))
             {

@@ -71,6 +71,9 @@ namespace PlayerService
             return new PlayerServiceHost(app, operations, baseUri);
         }
 
+        /// <summary>Blocks until the program is asked to stop (Ctrl+C or a TERM signal).</summary>
+        public void WaitForShutdown() => app.Lifetime.ApplicationStopping.WaitHandle.WaitOne();
+
         public void Stop()
         {
             app.StopAsync().GetAwaiter().GetResult();

@@ -3,7 +3,6 @@
 // prints "listening on http://127.0.0.1:N/" first (N picked when --port is 0 or left out), then one
 // line for each thing the player sends, and runs until it is stopped (Ctrl+C or a TERM signal).
 using System;
-using System.Threading;
 
 namespace PlayerService
 {
@@ -31,9 +30,7 @@ namespace PlayerService
 
             using PlayerServiceHost host = PlayerServiceHost.Start(data, port, xap, Console.Out);
             Console.WriteLine("listening on " + host.BaseUri);
-            var stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            stop.Wait();
+            host.WaitForShutdown();
             return 0;
         }
     }

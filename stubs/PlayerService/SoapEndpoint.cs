@@ -43,18 +43,19 @@ namespace PlayerService
             }
 
             string operation = action.StartsWith(ActionPrefix, StringComparison.Ordinal) ? action.Substring(ActionPrefix.Length) : null;
-            if (operation == null || call.Name != XName.Get(operation, ""))
-            {
-                await Fault(context, "ActionNotSupported", "http://schemas.microsoft.com/ws/2005/05/addressing/none",
-                    $"The action '{action}' (body <{call.Name.LocalName}>) is not an operation of ITorrotecPlayerService.", null);
-                return;
-            }
-
             object result;
             Type resultType;
             try
             {
+                if (operation == null || call.Name != XName.Get(operation, ""))
+                    throw new NotSupportedException();
                 (result, resultType) = Dispatch(operation, call, operations);
+            }
+            catch (NotSupportedException)
+            {
+                await Fault(context, "ActionNotSupported", "http://schemas.microsoft.com/ws/2005/05/addressing/none",
+                    $"The action '{action}' (body <{call.Name.LocalName}>) is not an operation of ITorrotecPlayerService.", null);
+                return;
             }
             catch (ServiceFaultException refusal)
             {
@@ -62,9 +63,15 @@ namespace PlayerService
                 await Fault(context, refusal.Code, "", refusal.Message, new PlayerServiceFault { FaultType = refusal.FaultType, Message = refusal.Message });
                 return;
             }
-            catch (Exception error) when (error is FormatException || error is SerializationException || error is XmlException || error is ArgumentException)
+            catch (Exception error) when (error is FormatException || error is SerializationException || error is XmlException)
             {
                 await Fault(context, "Client", SoapNs, $"The {operation} request cannot be read: {error.Message}", null);
+                return;
+            }
+            catch (Exception error)
+            {
+                operations.Print($"error: {operation}: {error.GetType().Name}: {error.Message}");
+                await Fault(context, "Server", SoapNs, error.Message, null);
                 return;
             }
 
@@ -110,7 +117,7 @@ namespace PlayerService
                 case "SearchSlideText":
                     return (ops.SearchSlideText(Text(call, "playbackTicketId"), Text(call, "searchTerm")), typeof(SearchableTextResponse));
                 default:
-                    throw new FormatException("Unknown operation " + operation);
+                    throw new NotSupportedException();
             }
         }
 

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows;
 using System.Windows.Browser;
 using System.Windows.Controls;
@@ -38,6 +39,8 @@ namespace SilverlightHost
         readonly TextWriter output;
         readonly HashSet<Popup> popupsBefore = new HashSet<Popup>();
         HostPage page;
+        SynchronizationContext previousContext;
+        string previousStoreRoot;
 
         public PluginHost(TextWriter output)
         {
@@ -69,6 +72,9 @@ namespace SilverlightHost
         public string OptionsFile { get; set; }
 
         #endregion
+
+        /// <summary>Where the details (stack traces) of errors go; the console's error stream by default.</summary>
+        public TextWriter ErrorOutput { get; set; } = Console.Error;
 
         public Application Application { get; private set; }
 
@@ -144,9 +150,11 @@ namespace SilverlightHost
                 throw new InvalidOperationException("No application package was given.");
 
             HostClock.Reset();
+            previousContext = SynchronizationContext.Current;
             HostClock.InstallSynchronizationContext();
             foreach (Popup popup in Popup.OpenPopups)
                 popupsBefore.Add(popup);
+            previousStoreRoot = IsolatedStorageFile.StoreRoot;
             if (StorageFolder != null)
                 IsolatedStorageFile.StoreRoot = StorageFolder;
 
@@ -170,6 +178,7 @@ namespace SilverlightHost
             Application.Host.Content.ActualWidth = WindowSize.Width;
             Application.Host.Content.ActualHeight = WindowSize.Height;
             Application.Host.Content.FullScreenChanged += OnFullScreenChanged;
+            Application.UnhandledException += OnUnhandledException;
             Print("host: started " + entryPointType + " from " + source + " (page " + page.DocumentUri + ")");
 
             Application.RaiseStartup(InitParams);
@@ -276,6 +285,17 @@ namespace SilverlightHost
             }
         }
 
+        /// <summary>Prints each error that reaches Application.UnhandledException (the application's handlers decide what follows).</summary>
+        void OnUnhandledException(object sender, ApplicationUnhandledExceptionEventArgs e)
+        {
+            Exception error = e.ExceptionObject;
+            Exception cause = error;
+            while (cause is TargetInvocationException && cause.InnerException != null)
+                cause = cause.InnerException;
+            Print("host: unhandled error: " + cause.GetType().Name + ": " + cause.Message);
+            ErrorOutput?.WriteLine(error);
+        }
+
         /// <summary>In full screen the plug-in takes the screen's size; back on the page, its own.</summary>
         void OnFullScreenChanged(object sender, EventArgs e)
         {
@@ -299,11 +319,16 @@ namespace SilverlightHost
             }
         }
 
+        /// <summary>Closes the page and gives back what the host changed for the process (page, store folder, synchronization context).</summary>
         public void Dispose()
         {
             Close();
+            if (Application == null)
+                return;
             if (HtmlPage.HostPage == page)
                 HtmlPage.HostPage = null;
+            IsolatedStorageFile.StoreRoot = previousStoreRoot;
+            SynchronizationContext.SetSynchronizationContext(previousContext);
         }
 
         #endregion
@@ -566,7 +591,7 @@ namespace SilverlightHost
                 Print("page: script error from " + target + ": " + ex.GetType().Name + ": " + ex.Message);
                 return null;
             }
-            Print("page: " + target + " returned " + FormatResult(result));
+            Print("page: " + target + (result == null ? " returned nothing" : " returned " + FormatResult(result)));
             return result;
         }
 

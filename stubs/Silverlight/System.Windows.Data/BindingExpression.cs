@@ -52,6 +52,9 @@ namespace System.Windows.Data
                     target.DataContextChangedInternal += OnContextChanged;
                 else
                     target.ParentChangedInternal += OnContextChanged;
+                // An element name is looked up again when the target joins the live tree, as Silverlight does on Loaded.
+                if (!string.IsNullOrEmpty(binding.ElementName))
+                    target.Loaded += OnContextChanged;
             }
             Refresh();
         }
@@ -61,6 +64,7 @@ namespace System.Windows.Data
             attached = false;
             target.DataContextChangedInternal -= OnContextChanged;
             target.ParentChangedInternal -= OnContextChanged;
+            target.Loaded -= OnContextChanged;
             Unhook();
         }
 

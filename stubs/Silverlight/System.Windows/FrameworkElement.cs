@@ -353,6 +353,9 @@ namespace System.Windows
                 return fe;
             foreach (UIElement child in element.TreeChildren())
             {
+                // A template or a loaded XAML file below keeps its names to itself.
+                if (child is FrameworkElement scope && scope.nameScope != null)
+                    continue;
                 object found = FindInSubtree(child, name);
                 if (found != null)
                     return found;

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using ValvaVel.Torrotec.SilverlightPlayer.Controls;
+using Xunit;
+
+namespace Torrotec.Tests.PlayerControls
+{
+    /// <summary>
+    /// The caption lines as the player shows them, bound to the view model's CurrentClosedCaption
+    /// while the presentation plays.
+    /// </summary>
+    public class CaptioningControlTests : IDisposable
+    {
+        private readonly ControlsPlayer player = new ControlsPlayer();
+
+        public void Dispose()
+        {
+            player.Dispose();
+        }
+
+        /// <summary>
+        /// The visible lines from top to bottom.
+        /// </summary>
+        private static string[] Lines(CaptioningControl captions)
+        {
+            return Enumerable.Range(0, 4)
+                .Select(i => ControlsPlayer.Part<TextBlock>(captions, "Caption" + i))
+                .Where(line => line.Opacity == 1)
+                .OrderBy(line => Canvas.GetTop(line))
+                .Select(line => line.Text)
+                .ToArray();
+        }
+
+        [Fact]
+        public void Playing_EachCaptionSlidesInAsTheBottomLine()
+        {
+            var captions = player.Show(new CaptioningControl { Width = 400 });
+            ControlsPlayer.Bind(captions, CaptioningControl.CurrentClosedCaptionProperty, "CurrentClosedCaption");
+
+            HostClock.Advance(TimeSpan.FromSeconds(2.5));
+            Assert.Equal(new[] { "", "", "Good afternoon." }, Lines(captions));
+
+            HostClock.Advance(TimeSpan.FromSeconds(11));
+            Assert.Equal(new[] { "", "Good afternoon.", "Revenue rose by ten percent." }, Lines(captions));
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Threading;
+using ValvaVel.Torrotec.SilverlightPlayer.Controls;
+using Xunit;
+
+namespace Torrotec.Tests.PlayerControls
+{
+    /// <summary>
+    /// The slide zoom as the player shows it, on the view model's current slide; the mouse wheel
+    /// zooms in and out at the pointer.
+    /// </summary>
+    public class SlideInspectorTests : IDisposable
+    {
+        private readonly ControlsPlayer player = new ControlsPlayer();
+
+        public void Dispose()
+        {
+            player.Dispose();
+        }
+
+        private static void Wheel(UIElement element, int delta, Point at)
+        {
+            element.RaiseMouse("MouseWheel", new MouseWheelEventArgs { Delta = delta, Position = at });
+        }
+
+        [Fact]
+        public void Wheel_ZoomsTheSlideInAtThePointerAndBackOutToFit()
+        {
+            var inspector = player.Show(new SlideInspector { SlideAspectRatio = 4.0 / 3.0 });
+            ControlsPlayer.Bind(inspector, SlideInspector.SlideProperty, "CurrentSlideModel");
+            inspector.Arrange(new Rect(0, 0, 400, 300));
+            HostClock.Advance(TimeSpan.FromSeconds(0.5));
+            var canvas = ControlsPlayer.Part<Canvas>(inspector, "SlideCanvas");
+            var slide = canvas.Children.OfType<Image>().First();
+            var percentage = ControlsPlayer.Part<TextBlock>(inspector, "PercentageText");
+
+            Assert.Equal(new Rect(0, 0, 400, 300), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
+            Assert.Equal("50%", percentage.Text);
+
+            Wheel(canvas, 120, new Point(100, 100));
+            Assert.Equal("75%", percentage.Text);
+            Assert.Equal(new Rect(-50, -50, 600, 450), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
+
+            Wheel(canvas, -120, new Point(100, 100));
+            Assert.Equal("50%", percentage.Text);
+            Assert.Equal(new Rect(0, 0, 400, 300), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
+        }
+    }
+}

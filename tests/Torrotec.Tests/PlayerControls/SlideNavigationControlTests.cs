@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Windows.Data;
+using System.Windows.Threading;
+using ValvaVel.Torrotec.SilverlightPlayer.Controls;
+using Xunit;
+
+namespace Torrotec.Tests.PlayerControls
+{
+    /// <summary>
+    /// The filmstrip as the player shows it: bound to the view model's current page of slides,
+    /// NormalizedPosition (both ways) and Duration.
+    /// </summary>
+    public class SlideNavigationControlTests : IDisposable
+    {
+        private readonly ControlsPlayer player = new ControlsPlayer();
+
+        public void Dispose()
+        {
+            player.Dispose();
+        }
+
+        [Fact]
+        public void Filmstrip_ShowsThePageWithTheCurrentSlideSelected_AndAThumbnailClickSeeksToItsSlide()
+        {
+            var filmstrip = player.Show(new SlideNavigationControl { Width = 600, Height = 60 });
+            ControlsPlayer.Bind(filmstrip, SlideNavigationControl.SlidesProperty, "CurrentPage");
+            ControlsPlayer.Bind(filmstrip, SlideNavigationControl.DurationProperty, "Duration");
+            ControlsPlayer.Bind(filmstrip, SlideNavigationControl.NormalizedPositionProperty, "NormalizedPosition", BindingMode.TwoWay);
+            HostClock.Advance(TimeSpan.FromSeconds(1));
+
+            var thumbnails = filmstrip.Children.OfType<CustomImageControl>().ToList();
+            Assert.Equal(new[] { "Welcome", "Agenda", "Revenue by region" }, thumbnails.Select(t => t.SlideTooltip));
+            Assert.Equal(new[] { true, false, false }, thumbnails.Select(t => t.HasSelection));
+            Assert.All(thumbnails, t => Assert.NotNull(t.Source));
+
+            ControlsPlayer.Click(thumbnails[2]);
+            HostClock.Advance(TimeSpan.FromSeconds(1));
+
+            Assert.InRange(player.ViewModel.Position, 45, 47);
+            Assert.Equal("Revenue by region", player.ViewModel.CurrentSlideTitle);
+            Assert.Equal(new[] { false, false, true }, thumbnails.Select(t => t.HasSelection));
+        }
+    }
+}
