@@ -67,7 +67,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                                                               // unchanged; the caller must check them before
                                                               // reading the ticket.
                                                               var callBackResult =
-                                                                  new GeneratePlaybackTicketResult(e.Result, e.Error,
+                                                                  new GeneratePlaybackTicketResult(e.Error == null ? e.Result : new PlayBackTicketResult(), e.Error,
                                                                                                    e.Cancelled);
                                                               completedCallback(callBackResult);
                                                           };

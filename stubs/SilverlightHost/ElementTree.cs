@@ -19,23 +19,54 @@ namespace SilverlightHost
 {
     internal static class ElementTree
     {
-        /// <summary>The elements named <paramref name="name"/> under the roots, shown ones first.</summary>
-        internal static List<FrameworkElement> FindAll(IEnumerable<UIElement> roots, string name)
+        /// <summary>
+        /// The element a reference names: "Name", the <c>[i]</c>-th match "Name[i]" (counting from 0,
+        /// shown elements first), or a path "Outer/Inner" searched under the element before it. A
+        /// step matches elements of that name; where none has it, elements of that type ("Filmstrip/CustomImageControl[1]").
+        /// Null when there is none.
+        /// </summary>
+        internal static FrameworkElement Resolve(IEnumerable<UIElement> roots, string reference)
+        {
+            FrameworkElement found = null;
+            foreach (string step in reference.Split('/'))
+            {
+                string key = step;
+                int index = 0;
+                int open = step.IndexOf('[');
+                if (open > 0 && step.EndsWith("]", StringComparison.Ordinal))
+                {
+                    if (!int.TryParse(step.Substring(open + 1, step.Length - open - 2), NumberStyles.None, CultureInfo.InvariantCulture, out index))
+                        return null;
+                    key = step.Substring(0, open);
+                }
+                IEnumerable<UIElement> scope = found == null ? roots : found.TreeChildren().ToList();
+                List<FrameworkElement> matches = FindAll(scope, e => e.Name == key);
+                if (matches.Count == 0)
+                    matches = FindAll(scope, e => e.GetType().Name == key);
+                if (index >= matches.Count)
+                    return null;
+                found = matches[index];
+            }
+            return found;
+        }
+
+        /// <summary>The elements under the roots that <paramref name="match"/> picks, in tree order, shown ones first.</summary>
+        static List<FrameworkElement> FindAll(IEnumerable<UIElement> roots, Func<FrameworkElement, bool> match)
         {
             var shown = new List<FrameworkElement>();
             var hidden = new List<FrameworkElement>();
             foreach (UIElement root in roots)
-                Collect(root, name, false, shown, hidden);
+                Collect(root, match, IsShown(root), shown, hidden);
             return shown.Concat(hidden).ToList();
         }
 
-        static void Collect(UIElement element, string name, bool inCollapsed, List<FrameworkElement> shown, List<FrameworkElement> hidden)
+        static void Collect(UIElement element, Func<FrameworkElement, bool> match, bool shownSoFar, List<FrameworkElement> shown, List<FrameworkElement> hidden)
         {
-            inCollapsed |= element.Visibility == Visibility.Collapsed;
-            if (element is FrameworkElement fe && fe.Name == name)
-                (inCollapsed ? hidden : shown).Add(fe);
+            bool isShown = shownSoFar && element.Visibility != Visibility.Collapsed;
+            if (element is FrameworkElement fe && match(fe))
+                (isShown ? shown : hidden).Add(fe);
             foreach (UIElement child in element.TreeChildren().ToList())
-                Collect(child, name, inCollapsed, shown, hidden);
+                Collect(child, match, isShown, shown, hidden);
         }
 
         /// <summary>True when the element and all its ancestors are visible (it could be hit by the pointer).</summary>

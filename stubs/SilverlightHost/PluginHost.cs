@@ -39,6 +39,7 @@ namespace SilverlightHost
         readonly TextWriter output;
         readonly HashSet<Popup> popupsBefore = new HashSet<Popup>();
         HostPage page;
+        bool changedProcess;
         SynchronizationContext previousContext;
         string previousStoreRoot;
 
@@ -150,6 +151,7 @@ namespace SilverlightHost
                 throw new InvalidOperationException("No application package was given.");
 
             HostClock.Reset();
+            changedProcess = true;
             previousContext = SynchronizationContext.Current;
             HostClock.InstallSynchronizationContext();
             foreach (Popup popup in Popup.OpenPopups)
@@ -323,8 +325,9 @@ namespace SilverlightHost
         public void Dispose()
         {
             Close();
-            if (Application == null)
+            if (!changedProcess)
                 return;
+            changedProcess = false;
             if (HtmlPage.HostPage == page)
                 HtmlPage.HostPage = null;
             IsolatedStorageFile.StoreRoot = previousStoreRoot;
@@ -356,8 +359,12 @@ namespace SilverlightHost
             return false;
         }
 
-        /// <summary>The element named <paramref name="name"/> in the live tree (a shown one before a collapsed one), or null.</summary>
-        public FrameworkElement Find(string name) => ElementTree.FindAll(Roots(), name).FirstOrDefault();
+        /// <summary>
+        /// The element that <paramref name="reference"/> names in the live tree (a shown one before a
+        /// collapsed one), or null: "Name", "Name[i]" for the i-th of that name, or a path such as
+        /// "Filmstrip/CustomImageControl[1]" (a step without such a name matches by type).
+        /// </summary>
+        public FrameworkElement Find(string reference) => ElementTree.Resolve(Roots(), reference);
 
         /// <summary>The element tree as text: everything, or the branch of the element named <paramref name="name"/>.</summary>
         public string Tree(string name = null)
@@ -377,7 +384,7 @@ namespace SilverlightHost
             return text.ToString();
         }
 
-        FrameworkElement FindOrFail(string name) => Find(name) ?? throw new HostCommandException("No element is named '" + name + "'.");
+        FrameworkElement FindOrFail(string reference) => Find(reference) ?? throw new HostCommandException("No element is named '" + reference + "'.");
 
         #endregion
 
@@ -387,6 +394,8 @@ namespace SilverlightHost
 @"Commands (one a line):
   key <Key> [ctrl] [shift] [alt]   press and release a key (Space, Enter, Escape, Left, F, D1, ...)
   click <Name> [x y]               click the named element (a button through its click path)
+  hover <Name> [x y]               move the pointer onto the named element
+  leave <Name>                     move the pointer off the named element
   type <Name> <text>               type into the named TextBox or PasswordBox
   select <Name> <index>            select an item of the named list (click its item)
   slide <Name> <value>             drag the named slider to a value
@@ -395,7 +404,9 @@ namespace SilverlightHost
   wait <seconds>                   wait in real time for network replies, running what they bring
   tree [Name]                      print the element tree (or the named element's branch)
   fullscreen on|off                enter or leave full screen
-  close                            close the page (raises Exit)";
+  close                            close the page (raises Exit)
+A <Name> is an element's name, Name[i] for the i-th element of that name (from 0), or a path such
+as Filmstrip/CustomImageControl[1] (a step that no element is named matches elements by type).";
 
         /// <summary>
         /// Carries out one command line. A command that cannot be carried out prints "error: ...";
@@ -434,6 +445,15 @@ namespace SilverlightHost
                 case "click":
                     Need(args, 1, "click <Name> [x y]");
                     Click(FindShown(args[0]), args.Count >= 3 ? new Point(Number(args[1]), Number(args[2])) : new Point(0, 0));
+                    break;
+                case "hover":
+                    Need(args, 1, "hover <Name> [x y]");
+                    Hover(FindShown(args[0]), args.Count >= 3 ? new Point(Number(args[1]), Number(args[2])) : new Point(0, 0));
+                    break;
+                case "leave":
+                    Need(args, 1, "leave <Name>");
+                    FrameworkElement left = FindOrFail(args[0]);
+                    Input(() => left.RaiseMouse("MouseLeave", new MouseEventArgs { OriginalSource = left }));
                     break;
                 case "type":
                     Need(args, 1, "type <Name> <text>");
@@ -531,6 +551,14 @@ namespace SilverlightHost
             }
             if (button != null && !clicked)
                 Print("host: " + Describe(element) + " took the press but did not click");
+        }
+
+        /// <summary>The pointer enters the element and moves on it (MouseEnter, then MouseMove bubbling up).</summary>
+        public void Hover(FrameworkElement element, Point position = default)
+        {
+            CheckHittable(element);
+            Input(() => element.RaiseMouse("MouseEnter", new MouseEventArgs { Position = position, OriginalSource = element }));
+            Input(() => element.RaiseMouse("MouseMove", new MouseEventArgs { Position = position, OriginalSource = element }));
         }
 
         public void TypeText(FrameworkElement element, string text)

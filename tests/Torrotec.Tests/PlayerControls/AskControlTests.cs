@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using ValvaVel.Torrotec.SilverlightPlayer.Controls;
-using TPS = ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService;
 using Xunit;
 
 namespace Torrotec.Tests.PlayerControls
@@ -16,25 +15,21 @@ namespace Torrotec.Tests.PlayerControls
     public class AskControlTests : IDisposable
     {
         private readonly ControlsPlayer player = new ControlsPlayer();
-        private readonly TestPlayerService service = new TestPlayerService();
         private readonly AskControl ask;
 
         public AskControlTests()
         {
-            player.UseService(service);
-            service.Operations["SendQuestion"] = request => new TPS.SubmissionResponse { Success = true, Message = "Thank you." };
             ask = player.Show(new AskControl());
             ControlsPlayer.Bind(ask, AskControl.SendQuestionCommandProperty, "SendQuestion");
             ControlsPlayer.Bind(ask, AskControl.PlayStatusProperty, "PlayStatus");
             ControlsPlayer.Bind(ask, AskControl.PositionProperty, "Position");
             ControlsPlayer.Bind(ask, AskControl.DurationProperty, "Duration");
-            player.ViewModel.Position = 75;
+            player.ViewModel.Position = 30;
             ask.IsActive = true;
         }
 
         public void Dispose()
         {
-            service.Dispose();
             player.Dispose();
         }
 
@@ -60,13 +55,13 @@ namespace Torrotec.Tests.PlayerControls
                 "- Please enter a time within the presentation, such as 1:05:30 or 5:10."
             }, lines);
             Assert.Equal(Visibility.Visible, ControlsPlayer.Part<FrameworkElement>(ask, "ErrorPanel").Visibility);
-            Assert.Empty(service.Requests);
+            Assert.Empty(player.Service.Operations.Questions);
         }
 
         [Fact]
         public void Send_ValidForm_ReachesTheServiceThroughTheViewModelAndShowsSuccess()
         {
-            Assert.Equal("1:15", ControlsPlayer.Part<TextBox>(ask, "TimeBox").Text);
+            Assert.Equal("0:30", ControlsPlayer.Part<TextBox>(ask, "TimeBox").Text);
             Type("NameBox", "Grace");
             Type("EmailBox", "grace@example.com");
             Type("SubjectBox", "Regions");
@@ -75,13 +70,10 @@ namespace Torrotec.Tests.PlayerControls
             ControlsPlayer.Part<ButtonBase>(ask, "SendButton").PerformClick();
             ControlsPlayer.RunUntil(() => ControlsPlayer.Part<FrameworkElement>(ask, "SuccessPanel").Visibility == Visibility.Visible);
 
-            var request = service.LastRequest("SendQuestion");
-            Assert.Equal("ticket-1", TestPlayerService.Value(request, "playbackTicketId"));
-            Assert.Equal("Grace", TestPlayerService.Value(request, "Submitter"));
-            Assert.Equal("grace@example.com", TestPlayerService.Value(request, "SubmitterEmail"));
-            Assert.Equal("Regions", TestPlayerService.Value(request, "Subject"));
-            Assert.Equal("Which regions grew?", TestPlayerService.Value(request, "QuestionText"));
-            Assert.Equal("75000", TestPlayerService.Value(request, "TimeInPresentation"));
+            var question = player.Service.Operations.Questions.Single();
+            Assert.Equal(new[] { "Grace", "grace@example.com", "Regions", "Which regions grew?" },
+                new[] { question.Submitter, question.SubmitterEmail, question.Subject, question.QuestionText });
+            Assert.Equal(30000, question.TimeInPresentation);
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using ValvaVel.Torrotec.SilverlightPlayer.Controls;
 using ValvaVel.Torrotec.SilverlightPlayer.Core;
-using TPS = ValvaVel.Torrotec.SilverlightPlayer.Core.TorrotecPlayerService;
 using Xunit;
 
 namespace Torrotec.Tests.PlayerControls
@@ -18,27 +17,15 @@ namespace Torrotec.Tests.PlayerControls
     public class CaptionSearchControlTests : IDisposable
     {
         private readonly ControlsPlayer player = new ControlsPlayer();
-        private readonly TestPlayerService service = new TestPlayerService();
 
         public void Dispose()
         {
-            service.Dispose();
             player.Dispose();
         }
 
         [Fact]
         public void Search_ListsSlideTextAndCaptionHitsInTimeOrder_AndAResultSeeksToItsTime()
         {
-            player.UseService(service);
-            service.Operations["SearchSlideText"] = request => new TPS.SearchableTextResponse
-            {
-                SearchTerm = TestPlayerService.Value(request, "searchTerm"),
-                SearchResults = new List<TPS.OcrTextEvent>
-                {
-                    new TPS.OcrTextEvent { Text = "Revenue by region", Time = 45000 },
-                    new TPS.OcrTextEvent { Text = "Revenue and costs", Time = 5000 }
-                }
-            };
             var search = player.Show(new CaptionSearchControl());
             ControlsPlayer.Bind(search, CaptionSearchControl.GetSearchableTextCommandProperty, "GetSearchableText");
             ControlsPlayer.Bind(search, CaptionSearchControl.PositionProperty, "Position", BindingMode.TwoWay);
@@ -49,16 +36,15 @@ namespace Torrotec.Tests.PlayerControls
             ControlsPlayer.RunUntil(() => list.ItemsSource != null);
 
             var results = list.ItemsSource.Cast<CaptionSearchResult>().ToList();
-            Assert.Equal(new[] { 5, 12.5, 45 }, results.Select(r => r.TextEvent.Time));
+            Assert.Equal(new[] { 20.0, 22, 40 }, results.Select(r => r.TextEvent.Time));
             Assert.Equal(new[] { "Slide", "Caption", "Slide" }, results.Select(r => r.EventTypeText));
-            Assert.Equal("revenue", TestPlayerService.Value(service.LastRequest("SearchSlideText"), "searchTerm"));
             Assert.Equal("3 results for revenue", string.Concat(ControlsPlayer.Part<TextBlock>(search, "ResultCountText").Inlines.Cast<System.Windows.Documents.Run>().Select(r => r.Text)));
             Assert.Contains("ShowResultsState1", System.Windows.VisualStateManager.GetCurrentStateNames(search));
 
             var captionHit = (ButtonBase)System.Windows.Media.VisualTreeHelper.GetChild(list.ItemContainerGenerator.ContainerFromIndex(1), 0);
             captionHit.PerformClick();
 
-            Assert.Equal(12.5, player.ViewModel.Position, 3);
+            Assert.Equal(22, player.ViewModel.Position, 3);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Threading;
 using ValvaVel.Torrotec.SilverlightPlayer.Controls;
 using Xunit;
 
@@ -35,16 +33,20 @@ namespace Torrotec.Tests.PlayerControls
         }
 
         [Fact]
-        public void Playing_EachCaptionSlidesInAsTheBottomLine()
+        public void Playing_EachCaptionSlidesInAsTheBottomLineAtItsTime()
         {
             var captions = player.Show(new CaptioningControl { Width = 400 });
             ControlsPlayer.Bind(captions, CaptioningControl.CurrentClosedCaptionProperty, "CurrentClosedCaption");
+            player.ViewModel.Position = 1;
 
-            HostClock.Advance(TimeSpan.FromSeconds(2.5));
-            Assert.Equal(new[] { "", "", "Good afternoon." }, Lines(captions));
+            ControlsPlayer.RunUntil(() => Lines(captions).Last() != "");
+            Assert.InRange(player.ViewModel.Position, 3, 3.5);
+            Assert.Equal(new[] { "", "", "Good afternoon, and welcome." }, Lines(captions));
 
-            HostClock.Advance(TimeSpan.FromSeconds(11));
-            Assert.Equal(new[] { "", "Good afternoon.", "Revenue rose by ten percent." }, Lines(captions));
+            player.ViewModel.Position = 21;
+            ControlsPlayer.RunUntil(() => Lines(captions).Last() != "Good afternoon, and welcome.");
+            Assert.InRange(player.ViewModel.Position, 23, 23.5);
+            Assert.Equal(new[] { "", "Good afternoon, and welcome.", "Revenue rose by ten percent in every region." }, Lines(captions));
         }
     }
 }

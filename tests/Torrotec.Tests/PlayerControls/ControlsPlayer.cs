@@ -9,69 +9,62 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
+using PlayerService;
 using Torrotec.Tests.Player;
 using ValvaVel.Torrotec.SilverlightPlayer.Core;
 
 namespace Torrotec.Tests.PlayerControls
 {
     /// <summary>
-    /// The player as the page starts it (stand-alone, playing from the start), on a presentation
-    /// the test makes: two minutes of MP4 media, three slides (PNG files) at 0, 20 and 45 seconds,
-    /// two captions at 2 and 12.5 seconds. The controls under test go into the player's view, bound
-    /// to its view model as the player's view binds them. The clock is advanced by the test.
+    /// The player as a page starts it, connected to the service stand-in (in-process, on a copy of
+    /// its sample data: the one-minute "demo" with slides at 0, 20 and 40 s and captions at 2, 22
+    /// and 42 s), playing from the start. The controls under test go into the player's view, bound
+    /// to its view model as the player's view binds them.
     /// </summary>
     internal sealed class ControlsPlayer : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "Torrotec.Tests.PlayerControls." + Guid.NewGuid().ToString("N"));
+        private readonly string data = Path.Combine(Path.GetTempPath(), "Torrotec.Tests.PlayerControls." + Guid.NewGuid().ToString("N"));
         private readonly string previousStoreRoot = IsolatedStorageFile.StoreRoot;
-        private readonly PlayerTestPage page = new PlayerTestPage();
         private readonly SynchronizationContext previousContext = SynchronizationContext.Current;
 
         public ControlsPlayer()
         {
-            Directory.CreateDirectory(folder);
-            IsolatedStorageFile.StoreRoot = Path.Combine(folder, "store");
+            string sample = Path.Combine(AppContext.BaseDirectory, "ServiceSample");
+            foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(data, Path.GetRelativePath(sample, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Service = PlayerServiceHost.Start(data);
+
+            IsolatedStorageFile.StoreRoot = Path.Combine(data, "store");
             HostClock.Reset();
             HostClock.InstallSynchronizationContext();
-            new Application().Host.Source = new Uri("http://localhost/ClientBin/Player.xap");
-
-            File.WriteAllBytes(Path.Combine(folder, "presentation.mp4"), Mp4Header(TimeSpan.FromMinutes(2)));
-            string slides = "";
-            foreach (var slide in new[] { "0|Welcome", "20|Agenda", "45|Revenue by region" })
-            {
-                string[] parts = slide.Split('|');
-                string png = Path.Combine(folder, "slide" + parts[0] + ".png");
-                File.WriteAllBytes(png, PngHeader(800, 600));
-                slides += "<Slide Time=\"" + parts[0] + "\" Title=\"" + parts[1] + "\" Uri=\"" + new Uri(png).AbsoluteUri + "\" />";
-            }
-            string manifest =
-                "<Manifest><Id>demo-1</Id><PlayStatus>OnDemand</PlayStatus><Duration>120</Duration>" +
-                "<MetaData><Title>Quarterly Results</Title><Description>The quarter.</Description></MetaData>" +
-                "<VideoStreams><VideoStream><MimeType>video/mp4</MimeType><Location>" + new Uri(Path.Combine(folder, "presentation.mp4")).AbsoluteUri + "</Location></VideoStream></VideoStreams>" +
-                "<HasSlideContent>true</HasSlideContent><SlideUriFormat>slide_{0:0000}.png</SlideUriFormat><Slides>" + slides + "</Slides>" +
-                "<Transcript><TranscriptEvent Time=\"2\">Good afternoon.</TranscriptEvent><TranscriptEvent Time=\"12.5\">Revenue rose by ten percent.</TranscriptEvent></Transcript>" +
-                "<ForumEnabled>true</ForumEnabled><SharingEnabled>true</SharingEnabled><SearchPresentationTextOnServer>true</SearchPresentationTextOnServer></Manifest>";
-            page.Functions["LoadMyPlayerOptions"] = args => HtmlPage.CallScriptable("StandAloneScriptApi", "LoadOptions", "<ArrayOfOptionEntry />");
-            page.Functions["LoadMyManifest"] = args => HtmlPage.CallScriptable("StandAloneScriptApi", "LoadManifest", manifest);
-            HtmlPage.HostPage = page;
+            new Application().Host.Source = new Uri(Service.BaseUri, "ClientBin/Player.xap");
+            HtmlPage.HostPage = new PlayerTestPage();
 
             var parameters = new Dictionary<string, string>
             {
-                { "id", "demo-1" }, { "manifest", "Manifest.xml" }, { "playerservice", "PlayerService.svc" },
-                { "playbackticket", "ticket-1" }, { "isstandalone", "true" }
+                { "id", "demo" }, { "manifest", "/demo/manifest.xml" }, { "playerservice", "/PlayerService.svc" },
+                { "identityticket", "viewer-1" }
             };
             PlayerApplicationHelper.StartupPlayerAsRootVisual<PlayerTestView, PlayerViewModel>(parameters);
             Player = (PlayerApplication)Application.Current.RootVisual;
-            HostClock.Advance(TimeSpan.FromSeconds(1));
             View = (PlayerTestView)((Grid)Player.FindName("GridPlayerContainer")).Children[0];
-            ViewModel = (PlayerViewModel)View.DataContext;
+            RunUntil(() => ViewModel != null && ViewModel.Duration > 0 && ViewModel.IsPlaying);
         }
+
+        public PlayerServiceHost Service { get; private set; }
 
         public PlayerApplication Player { get; private set; }
 
         public PlayerTestView View { get; private set; }
 
-        public PlayerViewModel ViewModel { get; private set; }
+        public PlayerViewModel ViewModel
+        {
+            get { return View.DataContext as PlayerViewModel; }
+        }
 
         /// <summary>
         /// Puts a control into the player's view (in a grid, as the view's layout holds it).
@@ -85,11 +78,19 @@ namespace Torrotec.Tests.PlayerControls
         }
 
         /// <summary>
-        /// Lets the player's service calls go to the given service, as the connected player's do.
+        /// Lets the player run, a quarter second of its clock at a time, with the service's replies
+        /// coming in, until the condition holds (fails after 30 s of the clock).
         /// </summary>
-        public void UseService(TestPlayerService service)
+        public static void RunUntil(Func<bool> done)
         {
-            Player.DataStrategy = new ConnectedDataStrategy(() => service.Address);
+            for (int step = 0; step < 120; step++)
+            {
+                if (HostClock.RunUntil(done, TimeSpan.FromMilliseconds(100)))
+                    return;
+                HostClock.Advance(TimeSpan.FromMilliseconds(250));
+            }
+            if (!done())
+                throw new TimeoutException("The player did not get there.");
         }
 
         public void Dispose()
@@ -97,8 +98,9 @@ namespace Torrotec.Tests.PlayerControls
             HtmlPage.HostPage = null;
             HostClock.Reset();
             SynchronizationContext.SetSynchronizationContext(previousContext);
+            Service.Stop();
             IsolatedStorageFile.StoreRoot = previousStoreRoot;
-            Directory.Delete(folder, true);
+            Directory.Delete(data, true);
         }
 
         public static void Bind(FrameworkElement element, DependencyProperty property, string path, BindingMode mode = BindingMode.OneWay)
@@ -121,55 +123,6 @@ namespace Torrotec.Tests.PlayerControls
         {
             element.RaiseMouse("MouseLeftButtonDown", new MouseButtonEventArgs());
             element.RaiseMouse("MouseLeftButtonUp", new MouseButtonEventArgs());
-        }
-
-        /// <summary>
-        /// Waits (in real time) for the service's replies to come back through the player's queue.
-        /// </summary>
-        public static void RunUntil(Func<bool> done)
-        {
-            if (!HostClock.RunUntil(done, TimeSpan.FromSeconds(20)))
-                throw new TimeoutException("The player did not get there.");
-        }
-
-        private static byte[] PngHeader(int width, int height)
-        {
-            var png = new byte[33];
-            new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
-            WriteBigEndian(png, 16, (uint)width);
-            WriteBigEndian(png, 20, (uint)height);
-            png[24] = 8;
-            png[25] = 6;
-            return png;
-        }
-
-        private static byte[] Mp4Header(TimeSpan duration)
-        {
-            var mvhd = new byte[100];
-            WriteBigEndian(mvhd, 12, 1000);
-            WriteBigEndian(mvhd, 16, (uint)duration.TotalMilliseconds);
-            var moov = new MemoryStream();
-            WriteBox(moov, "mvhd", mvhd);
-            var stream = new MemoryStream();
-            WriteBox(stream, "ftyp", new byte[] { (byte)'i', (byte)'s', (byte)'o', (byte)'m', 0, 0, 2, 0 });
-            WriteBox(stream, "moov", moov.ToArray());
-            return stream.ToArray();
-        }
-
-        private static void WriteBox(Stream stream, string type, byte[] content)
-        {
-            var header = new byte[8];
-            WriteBigEndian(header, 0, (uint)(content.Length + 8));
-            for (int i = 0; i < 4; i++)
-                header[4 + i] = (byte)type[i];
-            stream.Write(header, 0, 8);
-            stream.Write(content, 0, content.Length);
-        }
-
-        private static void WriteBigEndian(byte[] buffer, int offset, uint value)
-        {
-            for (int i = 0; i < 4; i++)
-                buffer[offset + i] = (byte)(value >> (24 - 8 * i));
         }
     }
 }

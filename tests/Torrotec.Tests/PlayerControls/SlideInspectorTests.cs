@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Threading;
 using ValvaVel.Torrotec.SilverlightPlayer.Controls;
 using Xunit;
 
@@ -32,22 +31,22 @@ namespace Torrotec.Tests.PlayerControls
         {
             var inspector = player.Show(new SlideInspector { SlideAspectRatio = 4.0 / 3.0 });
             ControlsPlayer.Bind(inspector, SlideInspector.SlideProperty, "CurrentSlideModel");
-            inspector.Arrange(new Rect(0, 0, 400, 300));
-            HostClock.Advance(TimeSpan.FromSeconds(0.5));
+            inspector.Arrange(new Rect(0, 0, 32, 24));
             var canvas = ControlsPlayer.Part<Canvas>(inspector, "SlideCanvas");
             var slide = canvas.Children.OfType<Image>().First();
             var percentage = ControlsPlayer.Part<TextBlock>(inspector, "PercentageText");
+            ControlsPlayer.RunUntil(() => !double.IsNaN(slide.Width));
 
-            Assert.Equal(new Rect(0, 0, 400, 300), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
+            Assert.Equal(new Rect(0, 0, 32, 24), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
             Assert.Equal("50%", percentage.Text);
 
-            Wheel(canvas, 120, new Point(100, 100));
+            Wheel(canvas, 120, new Point(8, 8));
             Assert.Equal("75%", percentage.Text);
-            Assert.Equal(new Rect(-50, -50, 600, 450), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
+            Assert.Equal(new Rect(-4, -4, 48, 36), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
 
-            Wheel(canvas, -120, new Point(100, 100));
+            Wheel(canvas, -120, new Point(8, 8));
             Assert.Equal("50%", percentage.Text);
-            Assert.Equal(new Rect(0, 0, 400, 300), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
+            Assert.Equal(new Rect(0, 0, 32, 24), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
         }
     }
 }

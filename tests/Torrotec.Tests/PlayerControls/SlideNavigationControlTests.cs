@@ -27,18 +27,17 @@ namespace Torrotec.Tests.PlayerControls
             ControlsPlayer.Bind(filmstrip, SlideNavigationControl.SlidesProperty, "CurrentPage");
             ControlsPlayer.Bind(filmstrip, SlideNavigationControl.DurationProperty, "Duration");
             ControlsPlayer.Bind(filmstrip, SlideNavigationControl.NormalizedPositionProperty, "NormalizedPosition", BindingMode.TwoWay);
-            HostClock.Advance(TimeSpan.FromSeconds(1));
-
             var thumbnails = filmstrip.Children.OfType<CustomImageControl>().ToList();
-            Assert.Equal(new[] { "Welcome", "Agenda", "Revenue by region" }, thumbnails.Select(t => t.SlideTooltip));
+            ControlsPlayer.RunUntil(() => thumbnails.All(t => t.Source != null));
+
+            Assert.Equal(new[] { "Welcome", "Revenue", "Outlook" }, thumbnails.Select(t => t.SlideTooltip));
             Assert.Equal(new[] { true, false, false }, thumbnails.Select(t => t.HasSelection));
-            Assert.All(thumbnails, t => Assert.NotNull(t.Source));
 
             ControlsPlayer.Click(thumbnails[2]);
-            HostClock.Advance(TimeSpan.FromSeconds(1));
+            Assert.Equal(40, player.ViewModel.Position, 2);
+            HostClock.Advance(TimeSpan.FromSeconds(0.5));
 
-            Assert.InRange(player.ViewModel.Position, 45, 47);
-            Assert.Equal("Revenue by region", player.ViewModel.CurrentSlideTitle);
+            Assert.Equal("Outlook", player.ViewModel.CurrentSlideTitle);
             Assert.Equal(new[] { false, false, true }, thumbnails.Select(t => t.HasSelection));
         }
     }

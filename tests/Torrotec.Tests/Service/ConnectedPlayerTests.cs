@@ -52,6 +52,18 @@ namespace Torrotec.Tests.Service
         }
 
         [Fact]
+        public void PlaybackTicket_RefusedWithoutAKnownIdentity_TheLoginPageIsShown()
+        {
+            File.WriteAllText(Path.Combine(player.Data, "demo", "requires-signin"), "");
+            player.Start("id=demo,manifest=/demo/manifest.xml,playerservice=/PlayerService.svc,identityticket=stranger,loginurl=http://127.0.0.1/Login?id=demo");
+            Assert.True(player.ServicePrinted("fault: GeneratePlaybackTicket: ValvaVel.Torrotec.Security.TorrotecAuthenticationException"), player.ServiceOutput);
+            Assert.True(player.RunUntil(() => player.Host.Tree().Contains("LoginRedirectControl")), player.Host.Tree());
+            player.Host.Execute("click RedirectLink");
+            Assert.Contains(player.Host.Page.Calls, call => call.Contains("http://127.0.0.1/Login?id=demo"));
+            Assert.DoesNotContain("ticket: demo", player.ServiceOutput);
+        }
+
+        [Fact]
         public void Question_TypedIntoTheAskFormReachesTheService()
         {
             player.Start(Demo);
