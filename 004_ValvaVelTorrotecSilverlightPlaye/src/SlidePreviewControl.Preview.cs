@@ -12,9 +12,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
         private int previewCookie;
 
         /// <summary>
-        /// A new slide is fetched at the preview's height and shown with its title and text once its
-        /// image has arrived; no slide hides the preview. Requests still waiting for the previous
-        /// slide are cancelled.
+        /// A new slide shows at once with its title and text, and its image, fetched at the
+        /// preview's height, when it arrives; no slide hides the preview. Requests still waiting for
+        /// the previous slide are cancelled.
         /// </summary>
         private void UpdateSlidePreview(ISlide oldSlide, ISlide newSlide)
         {
@@ -26,6 +26,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
                 HideSlidePreview();
                 return;
             }
+
+            slidePreviewImage.Source = null;
+            slidePreviewTitle.Text = newSlide.Title ?? string.Empty;
+            slidePreviewContentText.Text = newSlide.Content ?? string.Empty;
 
             double aspect = SlideAspect > 0 ? SlideAspect : 16.0 / 9.0;
             double height = slidePreviewImage.ActualHeight > 0 ? slidePreviewImage.ActualHeight : LayoutRoot.ActualHeight;
@@ -39,12 +43,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
                 }
 
                 slidePreviewImage.Source = bitmap;
-                slidePreviewTitle.Text = newSlide.Title ?? string.Empty;
-                slidePreviewContentText.Text = newSlide.Content ?? string.Empty;
                 SlidePreviewImageSource = bitmap;
                 SlidePreviewArea = SlidePreviewAnimation.GetRect(slidePreviewImage);
-                ShowSlidePreview();
             });
+
+            ShowSlidePreview();
         }
     }
 }

@@ -1171,7 +1171,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
         void OpenPolls()
         {
-            if (playerApp.InteractivityEnabled && playerApp.PollsUri != null)
+            if (PollingEnabled && playerApp.PollsUri != null)
             {
                 PopupHelper.LaunchPopUp(playerApp.PollsUri, "Polls", 600, 450, true, false);
             }

@@ -56,9 +56,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                                                 {
                                                     // A dummy stream, so that layouts which depend on
                                                     // video are shown; the location does not point to
-                                                    // real media.
+                                                    // real media, but the player reads it as an absolute URI.
                                                     MimeType="video/x-ms-wmv",
-                                                    Location= "Fake_VideoStream_Location"
+                                                    Location= new Uri(GetServerRoot(), "Fake_VideoStream_Location").AbsoluteUri
                                                 }
                                          };
             // The manifest is marked ScheduledForLive, which matches what GetLiveStatus reports in

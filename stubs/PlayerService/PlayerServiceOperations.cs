@@ -141,7 +141,7 @@ namespace PlayerService
                 MessageBody = body,
                 MailTo = "mailto:?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(body),
                 ToAddresses = new List<string>(),
-                UseServerForSMTP = true,
+                UseServerForSMTP = !store.UsesEmailClient(ticket.PresentationId),
             };
         }
 

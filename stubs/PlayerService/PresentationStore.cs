@@ -6,6 +6,8 @@
 //                     slide-text search (without it, the manifest's slides' texts);
 //   live.xml          for a live one, see LiveSchedule;
 //   requires-signin   (empty file) a playback ticket needs a known identity ticket.
+//   use-email-client  (empty file) the invitation says the server sends no mail (UseServerForSMTP
+//                     false): the player hands it to the viewer's mail program.
 // At the top, identities.txt: the known identity tickets, one a line, each optionally followed by its
 // e-mail address.
 using System;
@@ -44,6 +46,8 @@ namespace PlayerService
         public XDocument Manifest(string id) => Load(id, "manifest.xml");
 
         public bool RequiresSignIn(string id) => FolderOf(id) is string folder && File.Exists(Path.Combine(folder, "requires-signin"));
+
+        public bool UsesEmailClient(string id) => FolderOf(id) is string folder && File.Exists(Path.Combine(folder, "use-email-client"));
 
         /// <summary>The player options in file order, key to value.</summary>
         public List<KeyValuePair<string, string>> Options(string id)

@@ -1,7 +1,8 @@
 // Stand-in for the Silverlight browser plug-in: what it draws, as text. Walks the live element tree
 // (the root visual, templates, content, open popups), finds elements by name, and prints each element
-// with its type, name, the texts, sources and values it shows, its visibility and its current visual
-// states; a collapsed element is marked and its branch left out, as nothing of it is drawn.
+// with its type, name, the texts (tooltips too), sources and values it shows, where an area on a canvas is
+// placed, its visibility and its current visual states; a collapsed element is marked and its branch left
+// out, as nothing of it is drawn.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -114,17 +115,26 @@ namespace SilverlightHost
                 case MediaElement media:
                     Add(line, "source", media.Source?.ToString());
                     AddMedia(line, media.CurrentState, media.Position, media.NaturalDuration);
+                    AddSound(line, media.Volume, media.IsMuted, media.PlaybackRate);
                     break;
                 case SmoothStreamingMediaElement smooth:
                     Add(line, "source", smooth.SmoothStreamingSource?.ToString());
                     AddMedia(line, smooth.CurrentState, smooth.Position, smooth.NaturalDuration);
+                    AddSound(line, smooth.Volume, smooth.IsMuted, smooth.PlaybackRate ?? 1);
                     break;
                 case Popup popup:
                     Add(line, "open", popup.IsOpen ? "true" : "false");
                     break;
+                case System.Windows.Shapes.Rectangle area when area.parent is Canvas:
+                    // An area placed on a canvas (the stage's slide and video areas): where it is drawn.
+                    Add(line, "at", Number(Canvas.GetLeft(area)) + "," + Number(Canvas.GetTop(area)));
+                    Add(line, "size", Number(area.Width) + "x" + Number(area.Height));
+                    break;
             }
             if (element is ContentControl contentControl && IsText(contentControl.Content))
                 Add(line, "content", Quote(Convert.ToString(contentControl.Content, CultureInfo.InvariantCulture)));
+            if (ToolTipService.GetToolTip(element) is string toolTip)
+                Add(line, "tooltip", Quote(toolTip));
             if (element is ToggleButton toggle)
                 Add(line, "checked", toggle.IsChecked?.ToString().ToLowerInvariant() ?? "null");
             if (element is RangeBase range)
@@ -152,6 +162,13 @@ namespace SilverlightHost
             Add(line, "position", Number(position.TotalSeconds) + "s");
             if (duration.HasTimeSpan)
                 Add(line, "duration", Number(duration.TimeSpan.TotalSeconds) + "s");
+        }
+
+        static void AddSound(StringBuilder line, double volume, bool muted, double rate)
+        {
+            Add(line, "volume", Number(volume) + (muted ? " muted" : string.Empty));
+            if (rate != 1)
+                Add(line, "rate", Number(rate));
         }
 
         static string Source(ImageSource source)

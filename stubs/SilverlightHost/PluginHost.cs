@@ -42,6 +42,7 @@ namespace SilverlightHost
         bool changedProcess;
         SynchronizationContext previousContext;
         string previousStoreRoot;
+        string contentFolder, previousDirectory;
 
         public PluginHost(TextWriter output)
         {
@@ -151,6 +152,7 @@ namespace SilverlightHost
                 throw new InvalidOperationException("No application package was given.");
 
             HostClock.Reset();
+            FocusManager.SetFocus(null); // a new page starts with nothing focused (an earlier host's control may be)
             changedProcess = true;
             previousContext = SynchronizationContext.Current;
             HostClock.InstallSynchronizationContext();
@@ -162,6 +164,7 @@ namespace SilverlightHost
 
             Uri source = PackageUri(Package);
             byte[] xap = source.IsFile ? File.ReadAllBytes(source.LocalPath) : Download(source);
+            UnpackContent(xap);
             page = new HostPage(PageUri ?? new Uri(source, "Player.html"), Print)
             {
                 ManifestFile = ManifestFile,
@@ -186,6 +189,32 @@ namespace SilverlightHost
             Application.RaiseStartup(InitParams);
             HostClock.RunPending();
             Layout();
+        }
+
+        /// <summary>
+        /// The application reads its files (Localization/...) by relative path, which Silverlight resolves
+        /// into the package: the package's files other than AppManifest.xaml and the assemblies are
+        /// unpacked into a folder that is the current folder while the application runs.
+        /// </summary>
+        void UnpackContent(byte[] xap)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "SilverlightHost." + Guid.NewGuid().ToString("N"));
+            using (var zip = new ZipArchive(new MemoryStream(xap, false), ZipArchiveMode.Read))
+            {
+                foreach (ZipArchiveEntry entry in zip.Entries.Where(e => e.Name.Length > 0 && e.FullName != "AppManifest.xaml" && !e.Name.EndsWith(".dll", StringComparison.OrdinalIgnoreCase)))
+                {
+                    string path = Path.GetFullPath(Path.Combine(folder, entry.FullName));
+                    if (!path.StartsWith(folder + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                        continue;
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    entry.ExtractToFile(path);
+                }
+            }
+            if (!Directory.Exists(folder))
+                return;
+            contentFolder = folder;
+            previousDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
         }
 
         static Uri PackageUri(string package)
@@ -331,6 +360,11 @@ namespace SilverlightHost
             if (HtmlPage.HostPage == page)
                 HtmlPage.HostPage = null;
             IsolatedStorageFile.StoreRoot = previousStoreRoot;
+            if (contentFolder != null)
+            {
+                Environment.CurrentDirectory = previousDirectory;
+                Directory.Delete(contentFolder, true);
+            }
             SynchronizationContext.SetSynchronizationContext(previousContext);
         }
 
@@ -501,7 +535,8 @@ as Filmstrip/CustomImageControl[1] (a step that no element is named matches elem
         }
 
         /// <summary>
-        /// KeyDown then KeyUp on the focused control (else the root visual), with the modifiers held.
+        /// KeyDown then KeyUp on the focused control, with the modifiers held. With nothing focused, the
+        /// plug-in gives the focus to the first tab stop, else the key goes to the root visual.
         /// Escape in full screen is the plug-in's own: it leaves full screen.
         /// </summary>
         public void PressKey(Key key, ModifierKeys modifiers = ModifierKeys.None)
@@ -512,6 +547,11 @@ as Filmstrip/CustomImageControl[1] (a step that no element is named matches elem
                 return;
             }
             var focused = FocusManager.GetFocusedElement() as UIElement;
+            if ((focused == null || !focused.IsInLiveTree) && Application.RootVisual != null && FirstTabStop(Application.RootVisual) is Control first)
+            {
+                Input(() => first.Focus());
+                focused = FocusManager.GetFocusedElement() as UIElement;
+            }
             UIElement target = focused != null && focused.IsInLiveTree ? focused : Application.RootVisual;
             if (target == null)
                 throw new HostCommandException("There is no root visual to take the key.");
@@ -526,6 +566,16 @@ as Filmstrip/CustomImageControl[1] (a step that no element is named matches elem
             {
                 Keyboard.Modifiers = ModifierKeys.None;
             }
+        }
+
+        /// <summary>The first enabled, shown Control with IsTabStop in tree order, or null.</summary>
+        static Control FirstTabStop(UIElement element)
+        {
+            if (element.Visibility == Visibility.Collapsed || element is Control { IsEnabled: false })
+                return null;
+            if (element is Control { IsTabStop: true } control)
+                return control;
+            return element.TreeChildren().ToList().Select(FirstTabStop).FirstOrDefault(c => c != null);
         }
 
         /// <summary>The pointer moves onto the element, presses and releases the left button there.</summary>

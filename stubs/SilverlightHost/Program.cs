@@ -55,6 +55,7 @@ namespace SilverlightHost
                     else
                         host.RunUntil(() => lines.Count > 0 || lines.IsCompleted, TimeSpan.FromMilliseconds(250));
                 }
+                host.Dispose();
                 return 0;
             }
             catch (Exception ex)

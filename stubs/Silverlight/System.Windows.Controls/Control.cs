@@ -197,6 +197,12 @@ namespace System.Windows.Controls
             control.AddTreeChild(e.NewValue as UIElement);
         }));
 
+        /// <summary>A user control is no tab stop of its own, as in Silverlight.</summary>
+        public UserControl()
+        {
+            IsTabStop = false;
+        }
+
         public UIElement Content { get => (UIElement)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
 
         internal override IEnumerable<UIElement> TreeChildren()

@@ -16,7 +16,7 @@ namespace Torrotec.Tests.Service
     /// </summary>
     internal sealed class ConnectedPlayer : IDisposable
     {
-        private const string PackageName = "ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer.xap";
+        public const string PackageName = "ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer.xap";
 
         public readonly string Data = Path.Combine(Path.GetTempPath(), "Torrotec.Tests.Service." + Guid.NewGuid().ToString("N"));
         public readonly StringWriter Output = new StringWriter();
@@ -40,10 +40,24 @@ namespace Torrotec.Tests.Service
         /// <summary>The player's view (FullScreenPlayerControl).</summary>
         public IPlayerView View => (IPlayerView)((Grid)Host.Find("GridPlayerContainer")).Children[0];
 
-        /// <summary>Starts the service and the player with these init parameters, and lets it load.</summary>
-        public ConnectedPlayer Start(string initParams)
+        /// <summary>Starts the service (once), which serves the package at ClientBin/ (a hosting application may load it).</summary>
+        public ConnectedPlayer StartService()
         {
-            Service = PlayerServiceHost.Start(Data, 0, FindPackage());
+            if (Service == null)
+                Service = PlayerServiceHost.Start(Data, 0, FindPackage());
+            return this;
+        }
+
+        /// <summary>
+        /// Starts the service and the player with these init parameters, and lets it load. A second
+        /// start closes the page and opens it again, on the same service and storage folder.
+        /// <paramref name="configure"/> sets more on the host first (the page's files in stand-alone mode).
+        /// </summary>
+        public ConnectedPlayer Start(string initParams, Action<PluginHost> configure = null)
+        {
+            StartService();
+            if (Host != null)
+                Host.Dispose();
             Host = new PluginHost(Output)
             {
                 Package = new Uri(Service.BaseUri, "ClientBin/" + PackageName).AbsoluteUri,
@@ -51,6 +65,7 @@ namespace Torrotec.Tests.Service
                 ErrorOutput = Output
             };
             PluginHost.ParseInitParams(initParams, Host.InitParams);
+            configure?.Invoke(Host);
             Host.Start();
             Host.Advance(TimeSpan.FromSeconds(1));
             return this;
