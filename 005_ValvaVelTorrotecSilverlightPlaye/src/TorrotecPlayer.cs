@@ -42,7 +42,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         private TimeSpan lastPosition = TimeSpan.MaxValue;
         private TimeSpan queuedSeekPosition = TimeSpan.MaxValue;
         private TimeSpan lastSeekPosition = TimeSpan.Zero;
-        private DateTime lastSeekTime = DateTime.MinValue;
+        private long ticksSinceLastSeek = int.MaxValue;
         private bool connected;
         private bool wasMediaOpened;
         private bool isAudioOnly;
@@ -1060,14 +1060,16 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             else
             {
                 // OnDemand
-                TimeSpan timeSinceLastSeek;
+                long ticksSinceSeek;
                 lock (syncHandle)
                 {
-                    // lastSeekTime starts at DateTime.MinValue, so before any seek this span is
-                    // very large and the element position is adopted straight away.
-                    timeSinceLastSeek = TimeSpan.FromTicks(DateTime.Now.Ticks - lastSeekTime.Ticks);
+                    // ticksSinceLastSeek starts very large, so before any seek the element
+                    // position is adopted straight away.
+                    ticksSinceSeek = ++ticksSinceLastSeek;
                 }
-                var millisecondsSinceLastSeek = timeSinceLastSeek.TotalMilliseconds;
+                // Counted in this timer's ticks, on the clock the timer runs on: by the n-th tick
+                // after a seek, at least n - 1 intervals have passed.
+                var millisecondsSinceLastSeek = (ticksSinceSeek - 1) * timer.Interval.TotalMilliseconds;
                 // The element position is adopted only after 1.5 timer intervals (150 ms at the
                 // 100 ms tick) have passed since the last seek. It is adopted only when it is
                 // ahead of the tracked position, so a stale element position right after a seek
@@ -1170,14 +1172,14 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                     return;
                 }
 
-                // Only a real change records the seek time, which the on-demand tick uses to hold
-                // off adopting the element position.
+                // Only a real change restarts the count of ticks since the seek, which the
+                // on-demand tick uses to hold off adopting the element position.
                 if (MediaElementPosition != value)
                 {
                     lastSeekPosition = value;
                     lock (syncHandle)
                     {
-                        lastSeekTime = DateTime.Now;
+                        ticksSinceLastSeek = 0;
                     }
                     // The seek is only queued here. It is applied by the 200 ms seek timer, or
                     // directly after a stop or a restart at the end, once the element can seek.

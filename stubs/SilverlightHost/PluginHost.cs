@@ -151,8 +151,8 @@ namespace SilverlightHost
             if (string.IsNullOrEmpty(Package))
                 throw new InvalidOperationException("No application package was given.");
 
-            HostClock.Reset();
             FocusManager.SetFocus(null); // a new page starts with nothing focused (an earlier host's control may be)
+            HostClock.Reset();
             changedProcess = true;
             previousContext = SynchronizationContext.Current;
             HostClock.InstallSynchronizationContext();

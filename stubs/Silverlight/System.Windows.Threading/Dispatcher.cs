@@ -132,6 +132,10 @@ namespace System.Windows.Threading
         /// <summary>Runs the queued work, including work that it queues, at the current time.</summary>
         public static void RunPending()
         {
+            // Work started while the queue runs hands its completions back to the queue, even where
+            // a test framework put a context of its own in place since the context was installed.
+            if (installed != null && SynchronizationContext.Current != installed)
+                SynchronizationContext.SetSynchronizationContext(installed);
             for (int guard = 0; guard < 100000; guard++)
             {
                 Action next;
@@ -192,8 +196,11 @@ namespace System.Windows.Threading
         /// <summary>Makes completions of other threads (WCF, downloads) come back through the queue.</summary>
         public static void InstallSynchronizationContext()
         {
-            SynchronizationContext.SetSynchronizationContext(new QueueContext());
+            installed ??= new QueueContext();
+            SynchronizationContext.SetSynchronizationContext(installed);
         }
+
+        static QueueContext installed;
 
         /// <summary>Drops all work and timers and sets the clock back to zero (between tests).</summary>
         public static void Reset()

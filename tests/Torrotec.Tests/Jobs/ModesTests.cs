@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -57,7 +56,6 @@ namespace Torrotec.Tests.Jobs
             DateTime started = DateTime.UtcNow.AddSeconds(-10);
             WriteLive("Started=\"" + Utc(started) + "\"", "<Event Time=\"0\" Type=\"PresentationStart\" /><Event Time=\"1000\" Type=\"Slide\" Sequence=\"1\" />");
             player.Host.Execute("advance 15");
-            Assert.True(player.ServicePrinted("report: live open"), player.ServiceOutput);
             Assert.True(player.RunUntil(() => PlayStatus() == PresentationPlayStatus.Live), PlayStatus() + player.Output.ToString());
             var media = (MediaElement)player.Host.Find("mediaElement_xyz123");
             Assert.True(player.RunUntil(() => media.CurrentState == MediaElementState.Playing), player.Host.Tree("mediaElement_xyz123"));

@@ -67,6 +67,10 @@ namespace Torrotec.Tests.Jobs
             player.Host.Execute("call PlayerScriptApi.Pause");
             Assert.Contains("state=Paused", Media());
             Assert.Equal(60000, Convert.ToInt32(player.Host.Call("PlayerScriptApi.GetDuration")));
+            player.Host.Execute("call PlayerScriptApi.Play");
+            player.Host.Execute("advance 0.2");
+            player.Host.Execute("click StopButton");
+            Assert.Contains("state=Stopped", Media());
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -147,11 +146,12 @@ namespace Torrotec.Tests.Jobs
         }
 
         [Fact]
-        public void Panels_InfoShowsThePresentationAndPresenter_LinksOpenTheirPage_AndAChapterSeeks()
+        public void Panels_InfoShowsThePresentationAndEachPresentersPhoto_LinksOpenTheirPage_AndAChapterSeeks()
         {
             string manifest = Path.Combine(player.Data, "demo", "manifest.xml");
-            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("</MetaData>",
-                "<ExternalLinks><ExternalLink><Name>Annual report</Name><Url>http://example.com/report</Url></ExternalLink></ExternalLinks></MetaData>"));
+            File.WriteAllText(manifest, File.ReadAllText(manifest)
+                .Replace("</Presenters>", "<Presenter><FirstName>Charles</FirstName><LastName>Babbage</LastName><ImageUrl>/Presentation/demo/babbage.png</ImageUrl></Presenter></Presenters>")
+                .Replace("</MetaData>", "<ExternalLinks><ExternalLink><Name>Annual report</Name><Url>http://example.com/report</Url></ExternalLink></ExternalLinks></MetaData>"));
             Start();
 
             player.Host.Execute("click InfoButton");
@@ -159,6 +159,8 @@ namespace Torrotec.Tests.Jobs
             Assert.Contains("text=\"Quarterly Results\"", info);
             Assert.Contains("text=\"The results of the quarter, with questions.\"", info);
             Assert.Contains("text=\"Ada Lovelace\"", info);
+            player.Host.Execute("click InfoPanel/Button[1]");
+            Assert.Contains("/Presentation/demo/babbage.png", player.Host.Tree("InfoPanel/Image"));
             player.Host.Execute("key I");
             Assert.Contains("InfoPanel \"InfoPanel\" [Collapsed]", player.Host.Tree("SidePanels"));
 

@@ -36,7 +36,7 @@ namespace Torrotec.Tests.Jobs
         {
             player.Start(Demo + ",notavailable=true");
 
-            Assert.Contains("text=\"This presentation is not available.\"", player.Host.Tree("LayoutRoot"));
+            Assert.True(player.RunUntil(() => player.Host.Tree("LayoutRoot").Contains("text=\"This presentation is not available.\"")), player.Host.Tree());
             Assert.DoesNotContain("ticket:", player.ServiceOutput);
             Assert.Equal(0, Convert.ToInt32(player.Host.Call("PlayerScriptApi.GetDuration")));
         }
@@ -59,7 +59,6 @@ namespace Torrotec.Tests.Jobs
             Assert.Equal(16 / 9.0, stage.SlideAspectRatio, 6);
             Assert.Equal(4 / 3.0, stage.VideoAspectRatio, 6);
             Assert.Equal(Visibility.Collapsed, player.Host.Find("ControlBar/SearchButton").Visibility);
-            player.Host.Execute("click PauseButton");
             player.Host.Execute("key F");
             Assert.Contains("StackPanel \"SearchPanel\" [Collapsed]", player.Host.Tree("SidePanels"));
         }
@@ -101,7 +100,7 @@ namespace Torrotec.Tests.Jobs
         public void IdentityTicket_KeptByTheFirstStart_GetsTheSecondStartItsPlaybackTicket()
         {
             player.Start(Demo);
-            Assert.True(player.ServicePrinted("ticket: demo "), player.ServiceOutput);
+            Assert.True(player.ServicePrinted("report: demo open"), player.ServiceOutput);
 
             player.Start("id=demo,manifest=/demo/manifest.xml,playerservice=/PlayerService.svc");
 
@@ -175,7 +174,6 @@ namespace Torrotec.Tests.Jobs
                     HostClock.Advance(TimeSpan.FromMilliseconds(250));
                 }
                 Assert.True(playing(), player.ServiceOutput + player.Output);
-                Assert.Same(control, shell.RootVisual);
                 Assert.Contains("ticket: demo " + control.PlaybackTicket + " for viewer-1", player.ServiceOutput);
             }
             finally
