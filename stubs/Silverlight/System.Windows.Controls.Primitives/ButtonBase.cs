@@ -4,6 +4,7 @@
 // CommandParameter when it can execute, and IsEnabled follows the command's CanExecute. A toggle button
 // flips IsChecked on click and raises Checked/Unchecked/Indeterminate when IsChecked changes.
 using System.Windows.Input;
+using System.Windows.Threading;
 
 namespace System.Windows.Controls.Primitives
 {
@@ -34,6 +35,7 @@ namespace System.Windows.Controls.Primitives
         /// <summary>Clicks the button as the user would (the host's "click" and automation's Invoke).</summary>
         internal void PerformClick()
         {
+            HostClock.UseQueueContext();
             if (IsEnabled)
                 OnClick();
         }

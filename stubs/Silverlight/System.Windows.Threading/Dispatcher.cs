@@ -132,10 +132,7 @@ namespace System.Windows.Threading
         /// <summary>Runs the queued work, including work that it queues, at the current time.</summary>
         public static void RunPending()
         {
-            // Work started while the queue runs hands its completions back to the queue, even where
-            // a test framework put a context of its own in place since the context was installed.
-            if (installed != null && SynchronizationContext.Current != installed)
-                SynchronizationContext.SetSynchronizationContext(installed);
+            UseQueueContext();
             for (int guard = 0; guard < 100000; guard++)
             {
                 Action next;
@@ -202,6 +199,17 @@ namespace System.Windows.Threading
 
         static QueueContext installed;
 
+        /// <summary>
+        /// Work started on the clock's thread (queued work, input) hands its completions back to
+        /// the queue, as on Silverlight's UI thread, even where a test framework has put a context
+        /// of its own in place since the context was installed.
+        /// </summary>
+        internal static void UseQueueContext()
+        {
+            if (installed != null && SynchronizationContext.Current != installed)
+                SynchronizationContext.SetSynchronizationContext(installed);
+        }
+
         /// <summary>Drops all work and timers and sets the clock back to zero (between tests).</summary>
         public static void Reset()
         {
@@ -211,6 +219,14 @@ namespace System.Windows.Threading
                 timers.Clear();
             }
             Now = TimeSpan.Zero;
+            // Replies to work started before the reset come back to the old context, which drops them.
+            if (installed != null)
+            {
+                bool current = SynchronizationContext.Current == installed;
+                installed = new QueueContext();
+                if (current)
+                    SynchronizationContext.SetSynchronizationContext(installed);
+            }
         }
 
         static void SetNow(TimeSpan now)
@@ -236,7 +252,11 @@ namespace System.Windows.Threading
 
         sealed class QueueContext : SynchronizationContext
         {
-            public override void Post(SendOrPostCallback d, object state) => HostClock.Post(() => d(state));
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                if (this == installed)
+                    HostClock.Post(() => d(state));
+            }
 
             public override void Send(SendOrPostCallback d, object state) => d(state);
 

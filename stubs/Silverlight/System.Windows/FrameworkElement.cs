@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Threading;
 
 namespace System.Windows
 {
@@ -157,6 +158,7 @@ namespace System.Windows
         /// <summary>Raises a mouse event here and bubbles it up the tree, as input would.</summary>
         internal void RaiseMouse(string name, MouseEventArgs e)
         {
+            HostClock.UseQueueContext();
             for (UIElement element = this; element != null; element = element.parent as UIElement)
             {
                 e.Source ??= element;
@@ -182,6 +184,7 @@ namespace System.Windows
         /// <summary>Raises KeyDown or KeyUp here and bubbles it up the tree.</summary>
         internal void RaiseKey(bool down, KeyEventArgs e)
         {
+            HostClock.UseQueueContext();
             for (UIElement element = this; element != null; element = element.parent as UIElement)
             {
                 if (!e.Handled)

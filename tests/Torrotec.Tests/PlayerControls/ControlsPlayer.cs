@@ -71,6 +71,9 @@ namespace Torrotec.Tests.PlayerControls
         /// </summary>
         public T Show<T>(T control) where T : FrameworkElement
         {
+            // The test's own calls (a click that calls the service) hand their replies to the
+            // player's queue, not to the test framework's context.
+            HostClock.InstallSynchronizationContext();
             var grid = new Grid();
             grid.Children.Add(control);
             View.Content = grid;
