@@ -16,7 +16,6 @@ namespace Torrotec.Tests.Host
     /// </summary>
     public class PlayerHostTests : IDisposable
     {
-        private const string PackageName = "ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer.xap";
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), "Torrotec.Tests.Host." + Guid.NewGuid().ToString("N"));
         private readonly StringWriter output = new StringWriter();
@@ -41,7 +40,7 @@ namespace Torrotec.Tests.Host
 
             host = new PluginHost(output)
             {
-                Package = FindPackage(),
+                Package = Torrotec.Tests.Service.ConnectedPlayer.FindPackage(),
                 StorageFolder = Path.Combine(folder, "store"),
                 ManifestFile = manifest,
                 OptionsFile = Path.Combine(sample, "Options.xml"),
@@ -51,24 +50,6 @@ namespace Torrotec.Tests.Host
             host.Start();
             host.Advance(TimeSpan.FromSeconds(1));
             return host;
-        }
-
-        /// <summary>The package beside the tests (a shared output folder), else in 006's own output folder.</summary>
-        private static string FindPackage()
-        {
-            string beside = Path.Combine(AppContext.BaseDirectory, PackageName);
-            if (File.Exists(beside))
-                return beside;
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                if (!File.Exists(Path.Combine(dir.FullName, "Torrotec.sln")))
-                    continue;
-                string outputPath = Path.GetRelativePath(Path.Combine(dir.FullName, "tests", "Torrotec.Tests"), AppContext.BaseDirectory);
-                string package = Path.Combine(dir.FullName, "006_ValvaVelTorrotecSilverlightPlaye", outputPath, PackageName);
-                if (File.Exists(package))
-                    return package;
-            }
-            throw new FileNotFoundException("The player package was not built.", PackageName);
         }
 
         private int Position()

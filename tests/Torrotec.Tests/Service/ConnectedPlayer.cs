@@ -103,7 +103,7 @@ namespace Torrotec.Tests.Service
         }
 
         /// <summary>The package beside the tests (a shared output folder), else in 006's own output folder.</summary>
-        private static string FindPackage()
+        internal static string FindPackage()
         {
             string beside = Path.Combine(AppContext.BaseDirectory, PackageName);
             if (File.Exists(beside))
