@@ -16,7 +16,6 @@ namespace Torrotec.Tests.Host
     /// </summary>
     public class PlayerHostTests : IDisposable
     {
-
         private readonly string folder = Path.Combine(Path.GetTempPath(), "Torrotec.Tests.Host." + Guid.NewGuid().ToString("N"));
         private readonly StringWriter output = new StringWriter();
         private PluginHost host;
