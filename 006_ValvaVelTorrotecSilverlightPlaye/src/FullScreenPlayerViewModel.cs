@@ -56,9 +56,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             if (options != null)
             {
                 Layout = options.FullInitialLayout;
-                // FlipLayout is true when slides are primary, so the view swaps the two content
+                // FlipLayout is true when the media is primary, so the view swaps the two content
                 // areas.
-                FlipLayout = options.PrimaryContent == ContentArea.Presentation;
+                FlipLayout = options.PrimaryContent == ContentArea.Media;
                 LayoutControlsEnabled = options.AllowLayoutAdjustment;
 
                 // VideoPosition always names the video's side, while SecondaryContentPosition

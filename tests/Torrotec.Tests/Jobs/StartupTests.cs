@@ -54,7 +54,7 @@ namespace Torrotec.Tests.Jobs
 
             var stage = (Stage)player.Host.Find("Stage");
             Assert.Equal(ViewLayout.Dual, stage.Layout);
-            Assert.False(stage.FlipLayout);
+            Assert.True(player.Host.Find("Stage/VideoArea").Width > player.Host.Find("Stage/SlideArea").Width, player.Host.Tree("Stage"));
             Assert.Equal(RightOrLeft.Left, stage.SecondaryContentPosition);
             Assert.Equal(16 / 9.0, stage.SlideAspectRatio, 6);
             Assert.Equal(4 / 3.0, stage.VideoAspectRatio, 6);
