@@ -63,13 +63,16 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Interop
         #region Private methods
 
         /// <summary>
-        /// Reading e.Result throws if the download failed or was cancelled, and then XapLoaded is
-        /// never raised.
+        /// A failed or cancelled download loads nothing; XapLoaded is raised all the same, with the
+        /// download's error.
         /// </summary>
         void wc_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
-            LoadManifestAssemblies(e.Result);
-            RaiseXapLoadedEvent();
+            if (e.Error == null && !e.Cancelled)
+            {
+                LoadManifestAssemblies(e.Result);
+            }
+            RaiseXapLoadedEvent(e.Error);
         }
 
         void LoadManifestAssemblies(Stream xapStream)
@@ -99,12 +102,12 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Interop
             }
         }
 
-        void RaiseXapLoadedEvent()
+        void RaiseXapLoadedEvent(Exception error)
         {
             //Raise event
             if (XapLoadedEvent != null)
             {
-                XapLoadedEvent(this, new XapLoaderEventArgs(this));
+                XapLoadedEvent(this, new XapLoaderEventArgs(this) { Error = error });
             }
         }
 

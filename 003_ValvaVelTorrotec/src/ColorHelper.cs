@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Media;
@@ -136,7 +137,7 @@ namespace ValvaVel.Torrotec
                 // Alpha is scaled from 0..1 to 0..255 and rounded down: 0.5 * 255 = 127.5 gives
                 // 127. Values above 1 or channels above 255 make Convert.ToByte throw, which
                 // returns false.
-                double floatingPointAlphaValue = Math.Floor(Convert.ToDouble(aComp) * 255.0);
+                double floatingPointAlphaValue = Math.Floor(Convert.ToDouble(aComp, CultureInfo.InvariantCulture) * 255.0);
                 byte a = Convert.ToByte(floatingPointAlphaValue);
                 byte r = Convert.ToByte(rComp, 10);
                 byte g = Convert.ToByte(gComp, 10);

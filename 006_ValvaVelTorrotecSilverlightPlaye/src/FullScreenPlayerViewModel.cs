@@ -269,11 +269,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
             }
         }
 
-        /// <summary>
-        /// The command's condition reads HasChapters, while the dependency listed is
-        /// PollingEnabled.
-        /// </summary>
-        [Dependencies("PollingEnabled")]
+        [Dependencies("HasChapters")]
         public System.Windows.Input.ICommand ToggleChapters
         {
             get

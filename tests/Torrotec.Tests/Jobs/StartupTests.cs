@@ -184,5 +184,30 @@ namespace Torrotec.Tests.Jobs
                 HostClock.Reset();
             }
         }
+
+        [Fact]
+        public void XapLoader_AFailedDownloadStillRaisesXapLoadedWithItsError()
+        {
+            player.StartService();
+            SynchronizationContext previousContext = SynchronizationContext.Current;
+            HostClock.Reset();
+            HostClock.InstallSynchronizationContext();
+            try
+            {
+                XapLoaderEventArgs loaded = null;
+                var loader = new XapLoader();
+                loader.XapLoaded += (sender, e) => loaded = e;
+                loader.Load(new Uri(player.Service.BaseUri, "/ClientBin/Missing.xap"));
+
+                Assert.True(HostClock.RunUntil(() => loaded != null, TimeSpan.FromSeconds(10)));
+                Assert.NotNull(loaded.Error);
+                Assert.Empty(loaded.Loader.AssemblyDictionary);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previousContext);
+                HostClock.Reset();
+            }
+        }
     }
 }

@@ -378,7 +378,6 @@ namespace ValvaVel.Torrotec.Player.SilverlightMediaPlayerView
                 mediaElement.PlaybackTrackChanged -= mediaElement_PlaybackTrackChanged;
                 mediaElement.SmoothStreamingErrorOccurred -= mediaElement_SmoothStreamingErrorOccurred;
                 mediaElement.BufferingProgressChanged -= mediaElement_BufferingProgressChanged;
-                mediaElement.PlaybackTrackChanged -= mediaElement_PlaybackTrackChanged;
                 mediaElement.RateChanged -= mediaElement_RateChanged;
                 mediaElement = null;
             }
@@ -404,9 +403,6 @@ namespace ValvaVel.Torrotec.Player.SilverlightMediaPlayerView
             mediaElement.PlaybackTrackChanged += mediaElement_PlaybackTrackChanged;
             mediaElement.SmoothStreamingErrorOccurred += mediaElement_SmoothStreamingErrorOccurred;
             mediaElement.BufferingProgressChanged += mediaElement_BufferingProgressChanged;
-            // The same handler is added twice, so each video track change rebuilds the summary
-            // twice; the matching double removal in DestroyMediaElement keeps the counts balanced.
-            mediaElement.PlaybackTrackChanged += mediaElement_PlaybackTrackChanged;
             mediaElement.RateChanged += mediaElement_RateChanged;
             assignMediaElement(mediaElement.Element);
             // Reapplies any background set before this adapter existed.
@@ -470,9 +466,8 @@ namespace ValvaVel.Torrotec.Player.SilverlightMediaPlayerView
                 tracks.Add(level);
             }
 
-            // The OrderBy result is discarded, so tracks stay in manifest order and currentIndex
-            // refers to that order.
-            tracks.OrderBy(a => a.Bitrate);
+            // Levels are handed to script in bitrate order, and currentIndex refers to that order.
+            tracks = tracks.OrderBy(a => a.Bitrate).ToList();
             var currentIndex = tracks.IndexOf(currentTrack);
 
             SmoothStreamingTrackSummary = new ScriptableSmoothStreamingTrackSummary(tracks, currentIndex);
