@@ -189,6 +189,13 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
         private void SetMediaElementSource(Uri sourceUri)
         {
+            // With no compatible stream there is no source: the media cannot be played.
+            if (sourceUri == null)
+            {
+                reportErrorMessage(strings.ErrorMediaFailure);
+                return;
+            }
+
             if (IsCrossSchemeMediaRequest(sourceUri))
             {
                 reportErrorMessage(strings.ErrorMediaElementUriSchemeMismatch);
@@ -292,7 +299,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                         }
 
                         // The first compatible stream is always used when live begins.
-                        SetMediaElementSource(new Uri(compatibleStreams.First()));
+                        SetMediaElementSource(compatibleStreams.Any() ? new Uri(compatibleStreams.First()) : null);
 
                         pollLiveStartTimer.Stop();
                         pollLiveStartTimer = null;

@@ -74,6 +74,22 @@ namespace Torrotec.Tests.Jobs
         }
 
         [Fact]
+        public void Live_WithoutAPlayableStream_ShowsTheMediaErrorWhenItGoesLive()
+        {
+            string manifest = Path.Combine(player.Data, "live", "manifest.xml");
+            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("video/mp4", "video/x-flv"));
+            WriteLive("Scheduled=\"+01:00:00\"", "");
+            player.Start(Live);
+            Assert.True(player.RunUntil(() => PlayStatus() == PresentationPlayStatus.ScheduledForLive), player.Output.ToString());
+
+            WriteLive("Started=\"" + Utc(DateTime.UtcNow.AddSeconds(-10)) + "\"", "<Event Time=\"0\" Type=\"PresentationStart\" />");
+            player.Host.Execute("advance 15");
+
+            Assert.True(player.RunUntil(() => player.Host.Find("GridErrorDialogContainer").Visibility == Visibility.Visible), PlayStatus() + player.Output.ToString());
+            Assert.Equal(PresentationPlayStatus.Live, PlayStatus());
+        }
+
+        [Fact]
         public void SkinPreview_ShowsPreviewDataWithTheServicesOptionsAndReportsNothing()
         {
             File.WriteAllText(Path.Combine(player.Data, "demo", "options.xml"),

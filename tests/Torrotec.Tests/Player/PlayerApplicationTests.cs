@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Text;
 using System.Windows;
 using System.Windows.Browser;
 using System.Windows.Controls;
@@ -21,6 +22,7 @@ namespace Torrotec.Tests.Player
         private readonly string folder = Path.Combine(Path.GetTempPath(), "Torrotec.Tests.Player." + Guid.NewGuid().ToString("N"));
         private readonly string previousStoreRoot = IsolatedStorageFile.StoreRoot;
         private readonly PlayerTestPage page = new PlayerTestPage();
+        private readonly string manifest;
 
         public PlayerApplicationTests()
         {
@@ -31,7 +33,7 @@ namespace Torrotec.Tests.Player
 
             string media = Path.Combine(folder, "presentation.mp4");
             File.WriteAllBytes(media, Mp4Header(TimeSpan.FromMinutes(2)));
-            string manifest = File.ReadAllText(Path.Combine("Data", "Manifest.xml"))
+            manifest = File.ReadAllText(Path.Combine("Data", "Manifest.xml"))
                 .Replace("http://media.example.com/demo-1/presentation.mp4", new Uri(media).AbsoluteUri);
             page.Functions["LoadMyPlayerOptions"] = args => HtmlPage.CallScriptable("StandAloneScriptApi", "LoadOptions", "<ArrayOfOptionEntry />");
             page.Functions["LoadMyManifest"] = args => HtmlPage.CallScriptable("StandAloneScriptApi", "LoadManifest", manifest);
@@ -88,6 +90,18 @@ namespace Torrotec.Tests.Player
             Assert.Equal("/PlayerService.svc", view["ServiceEndpoint"]);
             Assert.Equal(20, view["StartTime"]);
             Assert.Equal(45, view["Duration"]);
+        }
+
+        [Fact]
+        public void Manifest_WithoutAPlayableStream_ShowsTheMediaError()
+        {
+            string flvOnly = manifest.Replace("video/mp4", "video/x-flv");
+            page.Functions["LoadMyManifest"] = args => HtmlPage.CallScriptable("StandAloneScriptApi", "LoadManifest", flvOnly);
+
+            PlayerApplication player = Start("id=demo-1,manifest=Manifest.xml,playerservice=PlayerService.svc,playbackticket=ticket-1,isstandalone=true");
+            HostClock.Advance(TimeSpan.FromSeconds(1));
+
+            Assert.Equal(Visibility.Visible, ((Grid)player.FindName("GridErrorDialogContainer")).Visibility);
         }
 
         /// <summary>
