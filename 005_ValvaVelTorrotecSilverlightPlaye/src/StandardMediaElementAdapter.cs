@@ -327,10 +327,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 		/// <value>The position.</value>
 		public TimeSpan Position
 		{
-			// The offset is added on get but not subtracted on set, so a value read here and
-			// written back moves the element by liveStartOffset.
+			// The offset is added on get and taken off on set, so a value read here and written
+			// back leaves the element where it was.
 			get { return element.Position + liveStartOffset; }
-			set { element.Position = value; }
+			set { element.Position = value - liveStartOffset; }
 		}
 
 		/// <summary>

@@ -104,6 +104,20 @@ namespace Torrotec.Tests.Player
             Assert.Equal(Visibility.Visible, ((Grid)player.FindName("GridErrorDialogContainer")).Visibility);
         }
 
+        [Fact]
+        public void LiveMediaAdapter_APositionReadAndWrittenBack_StaysWhereItWas()
+        {
+            var adapter = new StandardMediaElementAdapter { LiveStartTimeUtc = DateTime.UtcNow.AddSeconds(-40) };
+            adapter.Source = new Uri(Path.Combine(folder, "presentation.mp4"));
+            adapter.Play();
+            HostClock.Advance(TimeSpan.FromSeconds(1));
+            TimeSpan position = adapter.Position;
+
+            adapter.Position = position;
+
+            Assert.Equal(position, adapter.Position);
+        }
+
         /// <summary>
         /// The header of an MP4 file (ftyp, then moov holding mvhd) of the given duration.
         /// </summary>
