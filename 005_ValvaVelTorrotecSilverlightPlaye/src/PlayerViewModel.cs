@@ -87,7 +87,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             // slides load.
             this.slidePartitions = new SlidePartitions(null);
             if (this.model.WasMediaOpened)
+            {
+                // The model has loaded already, so its slides are taken now.
+                model_Loaded(this, EventArgs.Empty);
                 HandleModelMediaOpened();
+            }
 
             // The initial invitation fetch only learns whether the server sends mail. An
             // InvalidOperationException leaves that off so startup continues.
@@ -519,7 +523,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         [Dependencies("model.MetaData")]
         public DateTime RecordDateTime { get { return model.MetaData.RecordDateTime; } }
 
-        [Dependencies("model.MetaDeta")]
+        [Dependencies("model.MetaData")]
         public string TimeZoneAbbreviation { get { return model.MetaData.TimeZoneAbbreviation; } }
 
         [Dependencies("model.Volume")]
@@ -1454,9 +1458,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 if (!modelMediaOpenedHandled)
                 {
                     modelMediaOpenedHandled = true;
-                    // This relies on model_MediaElementCreated having stored the event args before
-                    // the media opens; the video brush is taken from them.
-                    view.SetVideo(mediaElementEventArgs.VideoBrush);
+                    // The video brush comes from the event args that model_MediaElementCreated
+                    // stored; a model that created its element before this view model has none.
+                    if (mediaElementEventArgs != null)
+                        view.SetVideo(mediaElementEventArgs.VideoBrush);
                     // On demand, a presentation counts as video-only when it has no slides. Live,
                     // it is video-only when the model reports no slide content. The flag is only
                     // ever raised here, never cleared.

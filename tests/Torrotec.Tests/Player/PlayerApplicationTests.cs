@@ -105,6 +105,22 @@ namespace Torrotec.Tests.Player
         }
 
         [Fact]
+        public void ViewModel_OnAModelWhoseMediaIsOpen_TakesItsSlides()
+        {
+            var model = new TorrotecPlayer();
+            Manifest opened = Manifest.Deserialize(new MemoryStream(Encoding.UTF8.GetBytes(manifest)), "ticket-1", new StandAloneSlideUriStrategy());
+            model.Initialize(opened, PresentationClip.EntirePresentation(), false, null, null, null, (start, duration, done) => done(), null);
+            HostClock.Advance(TimeSpan.FromSeconds(1));
+            Assert.True(model.WasMediaOpened);
+
+            var viewModel = new PlayerViewModel();
+            viewModel.Initialize(new PlayerTestView(), model, new PlayerApplication());
+
+            Assert.Equal(3, viewModel.SlideCount);
+            Assert.False(viewModel.IsVideoOnly);
+        }
+
+        [Fact]
         public void LiveMediaAdapter_APositionReadAndWrittenBack_StaysWhereItWas()
         {
             var adapter = new StandardMediaElementAdapter { LiveStartTimeUtc = DateTime.UtcNow.AddSeconds(-40) };
