@@ -131,7 +131,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         /// </summary>
         /// <param name="index">The zero-based number of the slide.</param>
         /// <param name="timeSeconds">The time at which it is shown, in seconds.</param>
-        public void InsertSlide(int index, int timeSeconds)
+        public void InsertSlide(int index, double timeSeconds)
         {
             this.Slides.RemoveAll(s => s is IndexBasedSlide && ((IndexBasedSlide)s).Index == index);
 

@@ -148,9 +148,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 case PresentationPlayStatus.LivePaused:
                     if (manifest.Slides.Count > 0)
                     {
-                        // Slide times are in seconds and live event times in milliseconds. The
-                        // cast happens before the multiply, so 12.7 s becomes 12000 ms.
-                        lastLiveEventTime = (int)manifest.Slides[manifest.Slides.Count - 1].Time * 1000;
+                        // Slide times are in seconds and live event times in milliseconds, so
+                        // 12.7 s becomes 12700 ms.
+                        lastLiveEventTime = (int)(manifest.Slides[manifest.Slides.Count - 1].Time * 1000);
                     }
 
                     if (manifest.MetaData.LiveStartTimeUtc != null)
@@ -521,7 +521,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 // Avoids getting stuck at the end of the video when pressing play after pausing at the end.
                 lock (syncHandle)
                 {
-                    currentPosition = TimeSpan.Zero;
+                    currentPosition = MediaElementPosition = TimeSpan.Zero;
                     PerformPendingQueuedSeek();
                 }
             }
@@ -1267,7 +1267,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             while (LiveSlideQueue.Count > 0 && LiveSlideQueue.Peek().Time <= currentPosition.TotalMilliseconds)
             {
                 var slideEvent = LiveSlideQueue.Dequeue();
-                manifest.InsertSlide(slideEvent.Sequence - 1, slideEvent.Time / 1000);
+                manifest.InsertSlide(slideEvent.Sequence - 1, slideEvent.Time / 1000.0);
                 RaiseEvent(SlidesUpdated);
             }
             // Re-read on every update, because manifest.Slides can grow during live playback.
