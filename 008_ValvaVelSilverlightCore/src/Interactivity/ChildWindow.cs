@@ -59,8 +59,8 @@ namespace ValvaVel.Silverlight.Core.Interactivity
           DependencyProperty.Register("BindingPath", typeof(string),
             typeof(ShowChildWindowAction), null);
         /// <summary>
-        /// Names a public ICommand property on the DataContext that is run when the dialog closes.
-        /// If it is empty, or the DataContext is null, nothing runs.
+        /// Names a public ICommand property on the DataContext the dialog was shown for that is run
+        /// when the dialog closes. If it is empty, or that DataContext is null, nothing runs.
         /// </summary>
         public static readonly DependencyProperty DismissedCommandPathProperty =
           DependencyProperty.Register("DismissedCommandPath", typeof(string),
@@ -72,6 +72,8 @@ namespace ValvaVel.Silverlight.Core.Interactivity
 
         private ChildWindow childWindow;
         private PropertyChangeDetector detector;
+        // The element's DataContext when the dialog was shown; the dismissed command is read from it.
+        private object shownDataContext;
 
         public ChildWindow ChildWindow
         {
@@ -114,12 +116,13 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                     // create a new instance of the dialog so that it can be safely shared between action executions
 
                     childWindow = (ChildWindow) Activator.CreateInstance(ChildWindow.GetType());
+                    shownDataContext = element.DataContext;
                     if (!String.IsNullOrEmpty(BindingPath))
                     {
                         childWindow.SetBinding(FrameworkElement.DataContextProperty, new Binding(BindingPath));
                         // If BindingPath does not name a property, GetProperty returns null and
                         // reading the value throws.
-                        dataContext = ResolveProperty<object>(BindingPath);
+                        dataContext = ResolveProperty<object>(element.DataContext, BindingPath);
                     }
                     else
                     {
@@ -134,6 +137,8 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                     {
                         // An empty Binding tracks the DataContext itself. Because the comparison
                         // is by reference, an equal but different object also closes the dialog.
+                        if (detector != null)
+                            detector.Dispose();
                         detector = new PropertyChangeDetector(element,
 							                                  String.IsNullOrEmpty(BindingPath) ? new Binding() : new Binding(BindingPath),
                                                               (s, e) =>
@@ -152,20 +157,20 @@ namespace ValvaVel.Silverlight.Core.Interactivity
 
         private void childWindow_Closed(object sender, EventArgs e)
         {
-            ICommand command = ResolveProperty<ICommand>(DismissedCommandPath);
+            ICommand command = ResolveProperty<ICommand>(shownDataContext, DismissedCommandPath);
             if (command != null)
             {
                 // Only instances of generic command types receive a result. Non-generic commands
                 // get null.
-                object parameter = command.GetType().IsGenericType ? GetChildWindowResult(childWindow) : null;
+                object parameter = command.GetType().IsGenericType ? GetChildWindowResult((ChildWindow)sender) : null;
                 if (command.CanExecute(parameter))
                 {
                     command.Execute(parameter);
                 }
             }
             // The detector is disposed after the command has run, so later DataContext changes no
-            // longer affect a closed window.
-            if (detector != null)
+            // longer affect a closed window. It belongs to the latest dialog only.
+            if (detector != null && sender == childWindow)
             {
                 detector.Dispose();
                 detector = null;
@@ -188,13 +193,12 @@ namespace ValvaVel.Silverlight.Core.Interactivity
             return new ChildWindowResult(window);
         }
 
-        private T ResolveProperty<T>(string propertyPath)
+        private T ResolveProperty<T>(object source, string propertyPath)
         {
-            var element = AssociatedObject;
-            // Reads one top-level property of the DataContext by name. A null DataContext or an
+            // Reads one top-level property of source, a DataContext, by name. A null source or an
             // empty path gives default(T). A value of another type throws InvalidCastException.
-            if (element != null && element.DataContext != null && !string.IsNullOrEmpty(propertyPath))
-                return (T)element.DataContext.GetType().GetProperty(propertyPath).GetValue(element.DataContext, null);
+            if (source != null && !string.IsNullOrEmpty(propertyPath))
+                return (T)source.GetType().GetProperty(propertyPath).GetValue(source, null);
 			else
 				return default(T);
         }

@@ -19,7 +19,8 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                DependencyProperty.Register("BackElementName", typeof(string), typeof(FlipTriggerAction), null);
 
         public static readonly DependencyProperty DurationProperty =
-               DependencyProperty.Register("Duration", typeof(Duration), typeof(FlipTriggerAction), null);
+               DependencyProperty.Register("Duration", typeof(Duration), typeof(FlipTriggerAction),
+               new PropertyMetadata(new Duration(TimeSpan.FromSeconds(1))));
 
         public static readonly DependencyProperty FlipDirectionProperty =
                DependencyProperty.Register("FlipDirection", typeof(FlipDirection), typeof(FlipTriggerAction),
@@ -84,8 +85,8 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                 ele1.Projection = planeProjection1;
                 ele1.RenderTransformOrigin = new Point(0.5, 0.5);
 
-                // The back face starts turned 180 degrees so it reads the right way round once the
-                // container has turned 180.
+                // The back face starts turned 180 degrees (about X for a vertical flip, below) so it
+                // reads the right way round once the container has turned 180.
                 var planeProjection2 = new PlaneProjection {CenterOfRotationY = 0.51, RotationY = 180};
 
                 ele2.Projection = planeProjection2;
@@ -122,6 +123,13 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                         endRot = 180;
                         property = "RotationX";
                         break;
+                }
+
+                // The back face is turned about the container's axis.
+                if (property == "RotationX")
+                {
+                    planeProjection2.RotationY = 0;
+                    planeProjection2.RotationX = 180;
                 }
 
                 // Forward runs from endRot to startRot and backward reverses it. For LeftToRight,
@@ -204,7 +212,7 @@ namespace ValvaVel.Silverlight.Core.Interactivity
             // Swap time is where the cubic ease-out has covered half of the 180 degrees, the
             // edge-on point: 1-(1-t)^3 = 0.5 gives t = 1 - 0.5^(1/3) ≈ 0.206 of the duration. For
             // 1 s that is about 0.206 s. Duration.TimeSpan throws when Duration is Automatic or
-            // Forever, so Duration must hold a time span.
+            // Forever, so Duration must hold a time span (1 s unless set).
             var disListTime = TimeSpan.FromSeconds((Math.Pow(0.5, 1.0/3.0) - 1)*-duration.TimeSpan.TotalSeconds);
 
             animation.KeyFrames.Add(new DiscreteObjectKeyFrame

@@ -113,8 +113,10 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                     HtmlPage.Document.AttachEvent("DOMMouseScroll", OnBrowserDOMMouseScroll);
                     HtmlPage.Document.AttachEvent("onmousewheel", OnBrowserMouseWheel);
                 }
-                else if (scrollProvider != null)
+                else if (!activate)
                 {
+                    // Detached even when the element no longer yields a provider (detaching a
+                    // handler that was never attached does nothing).
                     scrollProvider = null;
                     HtmlPage.Document.DetachEvent("DOMMouseScroll", OnBrowserDOMMouseScroll);
                     HtmlPage.Document.DetachEvent("onmousewheel", OnBrowserMouseWheel);

@@ -89,8 +89,11 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                 detector = null;
             }
 
-            if (AssociatedObject != null)
+            // Without a Binding there is nothing to watch until one is set.
+            if (AssociatedObject != null && Binding != null)
             {
+                // Each new detector reports its own initial value.
+                initialValueSet = false;
                 detector = new PropertyChangeDetector(AssociatedObject, Binding, (sender, e) =>
                 {
                     // don't act if it's just the DataContext changed, e.g. user switched video pages
@@ -99,8 +102,8 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                         return;
                     }
 
-                    // Only the first notification that gets past the check above counts as the
-                    // initial one. The flag is never reset, not even when Binding is replaced.
+                    // Only the first notification of this detector that gets past the check above
+                    // counts as the initial one.
                     if (!initialValueSet)
                     {
                         initialValueSet = true;
