@@ -28,7 +28,8 @@ namespace ValvaVel.Silverlight.Core.Localization
     static object instancesLock = new object();
 
     /// <summary>
-    /// Per instance. It serialises file loads so that each culture is read at most once.
+    /// Per instance. It serialises file loads so that each culture is read at most once, and
+    /// guards the lists and the dictionary.
     /// </summary>
     object cultureLoadLock = new object();
     List<string> loadedCultures;
@@ -125,18 +126,21 @@ namespace ValvaVel.Silverlight.Core.Localization
 
     public string LoadResourceString(string culture, string resourceName)
     {
-      culture = this.ResolveCultureName(culture);
-
-      string localizedString;
-      if (!resourceDictionary.TryGetValue(string.Format(resourceKeyFormat, culture, resourceName), out localizedString))
+      lock (cultureLoadLock)
       {
-        // A missing string yields visible placeholder text rather than null, and it names the
-        // resolved culture. For example, "Title en-US resource missing" after falling back from
-        // fr-FR.
-        localizedString = String.Format("{0} {1} resource missing", resourceName, culture);
-      }
+        culture = this.ResolveCultureName(culture);
 
-      return localizedString;
+        string localizedString;
+        if (!resourceDictionary.TryGetValue(string.Format(resourceKeyFormat, culture, resourceName), out localizedString))
+        {
+          // A missing string yields visible placeholder text rather than null, and it names the
+          // resolved culture. For example, "Title en-US resource missing" after falling back from
+          // fr-FR.
+          localizedString = String.Format("{0} {1} resource missing", resourceName, culture);
+        }
+
+        return localizedString;
+      }
     }
 
     public bool IsLoadResourceStringDefined(string resourceName)
@@ -146,9 +150,12 @@ namespace ValvaVel.Silverlight.Core.Localization
 
     public bool IsLoadResourceStringDefined(string culture, string resourceName)
     {
-      culture = this.ResolveCultureName(culture);
+      lock (cultureLoadLock)
+      {
+        culture = this.ResolveCultureName(culture);
 
-      return resourceDictionary.ContainsKey(string.Format(resourceKeyFormat, culture, resourceName));
+        return resourceDictionary.ContainsKey(string.Format(resourceKeyFormat, culture, resourceName));
+      }
     }
 
     /// <summary>
@@ -157,7 +164,8 @@ namespace ValvaVel.Silverlight.Core.Localization
     /// </summary>
     string ResolveCultureName(string cultureName)
     {
-      // This first check is done without the lock; LoadCultureResources checks again under it.
+      // Callers hold cultureLoadLock, so a culture that another thread is loading is waited for,
+      // and the lists and the dictionary are not read while it writes them.
       if (!WasCultureLoadAttempted(cultureName))
       {
         LoadCultureResources(cultureName);

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
 using ValvaVel.Silverlight.Core.Localization;
 using Xunit;
 
@@ -23,7 +25,7 @@ namespace Torrotec.Tests.Core
         public void Dispose()
         {
             SfResourceManager.SetApplicationCulture((System.Globalization.CultureInfo)null);
-            foreach (string culture in new[] { "en-US", "fr-FR" })
+            foreach (string culture in new[] { "en-US", "fr-FR", "de-DE" })
                 File.Delete(ResourcePath(culture));
         }
 
@@ -64,6 +66,34 @@ namespace Torrotec.Tests.Core
             var strings = new LoginStrings(SfResourceManager.GetInstance(module).LoadResourceString);
 
             Assert.Equal("Connexion", strings.Title);
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int mkfifo(string path, int mode);
+
+        [Fact]
+        public void LoadResourceString_WaitsForACultureThatAnotherThreadIsStillLoading()
+        {
+            SfResourceManager manager = SfResourceManager.GetInstance(module);
+            Directory.CreateDirectory(Path.Combine("Localization", "de-DE"));
+            // A named pipe: the first thread's load waits inside the read until the test writes.
+            Assert.Equal(0, mkfifo(ResourcePath("de-DE"), Convert.ToInt32("600", 8)));
+            string first = null, second = null;
+            var loading = new Thread(() => first = manager.LoadResourceString("de-DE", "Title")) { IsBackground = true };
+            var asking = new Thread(() => second = manager.LoadResourceString("de-DE", "Title")) { IsBackground = true };
+
+            loading.Start();
+            using (var file = new StreamWriter(new FileStream(ResourcePath("de-DE"), FileMode.Open, FileAccess.Write)))
+            {
+                asking.Start();
+                asking.Join(500);
+                file.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?><resources><item name=\"Title\">Willkommen</item></resources>");
+            }
+            loading.Join();
+            asking.Join();
+
+            Assert.Equal("Willkommen", first);
+            Assert.Equal("Willkommen", second);
         }
 
         private string ResourcePath(string culture)
