@@ -191,7 +191,7 @@ namespace ValvaVel.Silverlight.Core
 			{
 				// Only commands that implement IDelegateCommand are notified, and commands never
 				// raise PropertyChanged.
-				ICommand command = this.GetType().GetProperty(propertyName).GetValue(this, null) as ICommand;
+				ICommand command = this.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(this, null) as ICommand;
 				if(command != null) //Skip the RaiseCanExecuteChanged step if the command is null
 					if(command is IDelegateCommand)
 						((IDelegateCommand)command).RaiseCanExecuteChanged();

@@ -85,7 +85,8 @@ namespace ValvaVel.Silverlight.Core
 
         public static string GenerateWebRequestArgumentList(object initParams)
         {
-            return GenerateDelimitedKeyValueList(GenerateParameterDictionary(initParams),"&");
+            // Keys and values are URL-encoded, so a value holding '&', '=' or a space stays one value.
+            return GenerateParameterDictionary(initParams).ToQueryString();
         }
 
         public static string GenerateSilverlightArgumentList(object initParams)

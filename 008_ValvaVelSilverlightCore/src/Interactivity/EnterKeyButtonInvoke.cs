@@ -60,6 +60,7 @@ namespace ValvaVel.Silverlight.Core.Interactivity
     {
       if (Target == null)
       {
+        peer = null;
         return;
       }
 

@@ -33,6 +33,8 @@ namespace ValvaVel.Silverlight.Core.Interactivity
         protected override void OnDetaching()
         {
             base.OnDetaching();
+            if (AssociatedObject != null)
+                AssociatedObject.Loaded -= AssociatedObject_Loaded;
         }
 
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)

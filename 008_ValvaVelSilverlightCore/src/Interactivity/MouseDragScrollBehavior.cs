@@ -121,8 +121,10 @@ namespace ValvaVel.Silverlight.Core.Interactivity
         {
             base.OnDetaching();
             AssociatedObject.Loaded -= AssociatedObject_Loaded;
-            AssociatedObject.MouseLeftButtonDown -= AssociatedObject_MouseLeftButtonDown;
-            AssociatedObject.MouseLeftButtonUp -= AssociatedObject_MouseLeftButtonUp;
+            // The press and release handlers were added with AddHandler, so they are removed with
+            // RemoveHandler.
+            AssociatedObject.RemoveHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(AssociatedObject_MouseLeftButtonDown));
+            AssociatedObject.RemoveHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(AssociatedObject_MouseLeftButtonUp));
             AssociatedObject.MouseMove -= AssociatedObject_MouseMove;
         }
 

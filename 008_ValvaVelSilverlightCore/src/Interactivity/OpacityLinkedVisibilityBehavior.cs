@@ -21,7 +21,7 @@ namespace ValvaVel.Silverlight.Core.Interactivity
         private static DispatcherTimer DispatcherTimer;
         /// <summary>
         /// Weak references keep this list from holding elements alive. Entries whose element has
-        /// been collected are skipped on each tick.
+        /// been collected are dropped on each tick, and the timer stops when none are left.
         /// </summary>
         private static List<WeakReference> AutoVisibleElements = new List<WeakReference>();
 
@@ -78,6 +78,13 @@ namespace ValvaVel.Silverlight.Core.Interactivity
         {
             lock (AutoVisibleElements)
             {
+                AutoVisibleElements.RemoveAll(weakReference => !weakReference.IsAlive);
+                if (AutoVisibleElements.Count == 0 && DispatcherTimer != null)
+                {
+                    DispatcherTimer.Stop();
+                    DispatcherTimer = null;
+                }
+
                 foreach (WeakReference weakReference in AutoVisibleElements)
                 {
                     UIElement element = weakReference.Target as UIElement;
