@@ -63,9 +63,19 @@ namespace ValvaVel.Silverlight.Controls
         public static ImageSource GetImageSource(FrameworkElement element, string imagePath)
         {
             // Bad URIs are swallowed and give a null source instead of an exception. Decoding
-            // failures arrive later through ImageFailed, not here.
+            // failures arrive later through ImageFailed, not here. An embedded path is looked up
+            // in the assemblies of the element and its parents; one not found there is loaded as
+            // a relative URI.
             try
             {
+                Stream stream = IsEmbeddedResource(imagePath) ? GetResourceStream(element, imagePath) : null;
+                if (stream != null)
+                {
+                    BitmapImage image = new BitmapImage();
+                    image.SetSource(stream);
+                    return image;
+                }
+
                 Uri uri = GetImageUri(imagePath);
                 return new BitmapImage(uri);
             }

@@ -1,8 +1,8 @@
 // Stand-in for Silverlight's bitmaps (System.Windows.Media.Imaging): BitmapImage fetches its UriSource
 // (a file, a web address, a package resource or an address relative to the package) and reads the
 // PNG's or JPEG's header for its pixel size, then raises DownloadProgress and ImageOpened, or
-// ImageFailed; WriteableBitmap holds a real Pixels array. Nothing is decoded or drawn: Render leaves
-// the pixels as they are, since there is no renderer.
+// ImageFailed (SetSource reads a stream's header at once); WriteableBitmap holds a real Pixels
+// array. Nothing is decoded or drawn: Render leaves the pixels as they are, since there is no renderer.
 using System.Windows.Media;
 
 namespace System.Windows.Media.Imaging
@@ -36,6 +36,15 @@ namespace System.Windows.Media.Imaging
         public event EventHandler<DownloadProgressEventArgs> DownloadProgress;
         public event EventHandler<RoutedEventArgs> ImageOpened;
         public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
+
+        /// <summary>Takes the image from a stream (its header gives the pixel size); a pending load is dropped.</summary>
+        public void SetSource(IO.Stream streamSource)
+        {
+            generation++;
+            (PixelWidth, PixelHeight) = MediaFetch.ReadImageSize(streamSource);
+            Failure = null;
+            IsOpened = true;
+        }
 
         void Load(Uri uri)
         {

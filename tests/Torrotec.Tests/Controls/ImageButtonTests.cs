@@ -27,6 +27,21 @@ namespace Torrotec.Tests.Controls
             }
         }
 
+        /// <summary>A page of this assembly, which embeds images/slide.png (Data/Slide1024x768.png).</summary>
+        private sealed class EmbeddingPage : UserControl { }
+
+        [Fact]
+        public void BaseImagePath_OfAnEmbeddedImage_LoadsItFromThePagesAssembly()
+        {
+            using (var host = new ControlHost())
+            {
+                var button = new ImageButton { BaseImagePath = "images/slide.png" };
+                host.Add(new EmbeddingPage { Content = button });
+
+                Assert.Equal(1024, ((BitmapImage)ControlHost.Part<Image>(button, "ImageBase").Source).PixelWidth);
+            }
+        }
+
         [Fact]
         public void Click_OnACheckButton_TogglesItAndShowsTheCheckedImage()
         {
