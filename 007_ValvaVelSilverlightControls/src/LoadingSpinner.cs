@@ -159,9 +159,9 @@ namespace ValvaVel.Silverlight.Controls
                 }
             }
 
-            if (elementStyle != null)
+            if (container != null && elementStyle != null)
             {
-                // Without a style no elements are created and no storyboard exists, so the layout
+                // Without a container or a style no elements are created and no storyboard exists, so the layout
                 // handler does nothing.
                 GenerateSpinnerElements(container, elementStyle);
             }
@@ -185,8 +185,8 @@ namespace ValvaVel.Silverlight.Controls
                 // Half the element size, with auto (NaN) or zero treated as 0; for a 4x10 element
                 // this is 2x5.
                 elementSize = new Size(
-                    Double.IsInfinity(element.Width) || element.Width == 0 ? 0 : element.Width / 2,
-                    Double.IsInfinity(element.Height) || element.Height == 0 ? 0 : element.Height / 2);
+                    Double.IsNaN(element.Width) || element.Width == 0 ? 0 : element.Width / 2,
+                    Double.IsNaN(element.Height) || element.Height == 0 ? 0 : element.Height / 2);
 
 
                 // Set render transform

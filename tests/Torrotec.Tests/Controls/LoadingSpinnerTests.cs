@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Shapes;
 using System.Windows.Threading;
 using ValvaVel.Silverlight.Controls;
 using Xunit;
@@ -35,6 +36,19 @@ namespace Torrotec.Tests.Controls
                 spinner.Arrange(new Rect(0, 0, 100, 30));
                 HostClock.Advance(TimeSpan.FromSeconds(0.1));
                 Assert.Contains(ring.Children, element => element.Opacity > 0);
+            }
+        }
+
+        [Fact]
+        public void ElementStyle_WithoutAHeight_SizesTheRingByItsRadius()
+        {
+            using (var host = new ControlHost())
+            {
+                var style = new Style(typeof(Rectangle));
+                style.Setters.Add(new Setter(FrameworkElement.WidthProperty, 4.0));
+                var spinner = host.Add(new LoadingSpinner { ElementStyle = style });
+
+                Assert.Equal(20, ControlHost.Part<Grid>(spinner, "SpinnerContainer").Width);
             }
         }
     }
