@@ -77,11 +77,14 @@ namespace ValvaVel.Silverlight.Controls
                 input.Checked += input_Checked;
                 inputs.Add(input);
             }
+
+            // Inputs set before the template (for example in markup) reach the buttons only now.
+            OnInputsChanged();
         }
 
         /// <summary>
-        /// Runs only when the collection is replaced. Adding or removing items in the existing
-        /// ObservableCollection does not refresh the buttons.
+        /// Runs when the collection is replaced and when the template is applied. Adding or removing
+        /// items in the existing ObservableCollection does not refresh the buttons.
         /// </summary>
         private void OnInputsChanged()
         {

@@ -31,7 +31,7 @@ namespace ValvaVel.Silverlight.Controls
             new PropertyMetadata(OnFrameRateChanged));
 
         /// <summary>
-        /// Changing the format stops the timer and rewinds, so frame 0 is the next frame shown.
+        /// Changing the format rewinds and restarts a running timer, so frame 0 is the next frame shown.
         /// </summary>
         public static readonly DependencyProperty ImagePathFormatProperty = DependencyProperty.Register(
             "ImagePathFormat",
@@ -160,7 +160,13 @@ namespace ValvaVel.Silverlight.Controls
 
         private static void OnImagePathFormatChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((ImageSequence)d).OnSequenceReset();
+            var sequence = (ImageSequence)d;
+            bool running = sequence.animationTimer != null;
+            sequence.OnSequenceReset();
+            if (running)
+            {
+                sequence.StartAnimation();
+            }
         }
         private void OnSequenceReset()
         {
@@ -212,8 +218,8 @@ namespace ValvaVel.Silverlight.Controls
             ((ImageSequence)d).OnTooltipChanged(e);
         }
         /// <summary>
-        /// A change to either the text or the offset rebuilds the tooltip, but only while Tooltip
-        /// has text.
+        /// A change to either the text or the offset rebuilds the tooltip while Tooltip has text,
+        /// and removes it when Tooltip is empty.
         /// </summary>
         private void OnTooltipChanged(DependencyPropertyChangedEventArgs e)
         {
@@ -225,6 +231,10 @@ namespace ValvaVel.Silverlight.Controls
                 tp.Content = this.Tooltip;
 
                 ToolTipService.SetToolTip(this, tp);
+            }
+            else
+            {
+                ToolTipService.SetToolTip(this, null);
             }
         }
 

@@ -233,8 +233,10 @@ namespace ValvaVel.Silverlight.Controls
         protected override Size MeasureOverride(Size availableSize)
         {
             // Restores the full text on every measure, so an ellipsis from an earlier, smaller
-            // size does not persist.
-            textBlock.Text = Text;
+            // size does not persist. While Text was never set, the Inlines filled by the caller
+            // are kept.
+            if (ReadLocalValue(TextProperty) != DependencyProperty.UnsetValue)
+                textBlock.Text = Text;
 
             if (TextTrimming != TextTrimming.None)
             {
@@ -245,7 +247,7 @@ namespace ValvaVel.Silverlight.Controls
 
                 Size size = base.MeasureOverride(extentSize);
 
-                string text = Text;
+                string text = Text ?? string.Empty;
                 // Keeps shortening until the text fits. TrimText always returns a shorter string
                 // unless the text is already empty, so the length check ends the loop at the empty
                 // string, which leaves just "..." shown.

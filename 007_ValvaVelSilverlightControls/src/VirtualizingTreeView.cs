@@ -179,10 +179,10 @@ namespace ValvaVel.Silverlight.Controls
             VirtualizingTreeViewItem treeViewItem = element as VirtualizingTreeViewItem;
             TreeNodeContext context = item as TreeNodeContext;
 
-            // PrepareItem runs before the base call and resets IsExpanded to false. A recycled
-            // container therefore never carries the expanded state of an earlier node. The base
-            // call is passed the data object rather than the wrapper, so the row template binds to
-            // the user's data.
+            // PrepareItem runs before the base call and resets IsExpanded to false, then takes the
+            // node's own state. A recycled container therefore never carries the expanded state
+            // of an earlier node. The base call is passed the data object rather than the wrapper,
+            // so the row template binds to the user's data.
             treeViewItem.PrepareItem(context);
             base.PrepareContainerForItemOverride(element, context.Data);
         }

@@ -83,6 +83,12 @@ namespace ValvaVel.Silverlight.Controls
         /// </summary>
         private void OnIsExpandedChanged(DependencyPropertyChangedEventArgs e)
         {
+            // A node already in this state (shown again in a new container) keeps its rows.
+            if (this.context != null && this.context.IsExpanded == this.IsExpanded)
+            {
+                return;
+            }
+
             this.ExpandCollapseItem();
 
             if (this.IsExpanded)
@@ -177,10 +183,12 @@ namespace ValvaVel.Silverlight.Controls
 
         internal void PrepareItem(TreeNodeContext context)
         {
-            this.context = context;
             // This set fires OnIsExpandedChanged only when the value was true, which collapses the
-            // rows of the node this container showed before.
+            // rows of the node this container showed before. The container then shows the new
+            // node's own state, which leaves that node's rows as they are.
             this.IsExpanded = false;
+            this.context = context;
+            this.IsExpanded = context.IsExpanded;
             this.UpdateIndentation();
             this.UpdateExpanderVisibility();
         }
