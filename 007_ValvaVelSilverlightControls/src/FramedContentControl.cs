@@ -137,7 +137,7 @@ namespace ValvaVel.Silverlight.Controls
                     grid.RowDefinitions[0].Height = new GridLength(FrameThickness.Top);
                     grid.RowDefinitions[2].Height = new GridLength(FrameThickness.Bottom);
                 }
-                catch (IndexOutOfRangeException)
+                catch (ArgumentOutOfRangeException)
                 {
                     
                 }

@@ -402,7 +402,11 @@ namespace ValvaVel.Silverlight.Controls
             foreach (object item in Items)
             {
                 FrameworkElement itemContainer = ItemContainerGenerator.ContainerFromItem(item) as FrameworkElement;
-                absolutePositions.Add(item, GetAbsolutePosition(itemContainer));
+                // Items of a virtualized list that have no container yet have no position.
+                if (itemContainer != null)
+                {
+                    absolutePositions.Add(item, GetAbsolutePosition(itemContainer));
+                }
             }
 
             // Capture is released first because removing the item discards its container. It is
@@ -432,6 +436,8 @@ namespace ValvaVel.Silverlight.Controls
                     if (item != dragItem)
                     {
                         FrameworkElement itemContainer = ItemContainerGenerator.ContainerFromItem(item) as FrameworkElement;
+                        if (itemContainer == null || !absolutePositions.ContainsKey(item))
+                            continue;
                         Point currentPosition = GetAbsolutePosition(itemContainer);
                         Point positionOffset = GetPositionOffset(absolutePositions[item], currentPosition);
 
