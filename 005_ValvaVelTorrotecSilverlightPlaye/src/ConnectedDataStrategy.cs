@@ -29,16 +29,14 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         {
             Manifest.OpenReadAsync(manifestUri, playbackTicket, new ConnectedSlideUriStrategy(), (ex, manifest) =>
                                                                           {
-                                                                              // This exception is thrown inside the asynchronous
-                                                                              // completion, so it does not reach the caller of
-                                                                              // LoadManifest and completedCallback is never
-                                                                              // invoked on failure.
+                                                                              // The failure is logged and completedCallback gets a
+                                                                              // null manifest, as the stand-alone strategy does.
                                                                               if (ex != null)
                                                                               {
                                                                                   var userError = "The manifest failed to load.";
                                                                                   PlayerLog.Instance.Append(LogLevel.Error, userError, ex);
-                                                                                  var message = userError + " " + ex.Message;
-                                                                                  throw new InvalidOperationException(message, ex);
+                                                                                  completedCallback(null);
+                                                                                  return;
                                                                               }
                                                                               completedCallback(manifest);
                                                                           });
@@ -63,6 +61,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             var client = CreateClient();
             client.GeneratePlaybackTicketCompleted += (sender, e) =>
                                                           {
+                                                              client.CloseAsync();
                                                               // Error and cancellation are passed through
                                                               // unchanged; the caller must check them before
                                                               // reading the ticket.
@@ -79,19 +78,18 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             var client = CreateClient();
             client.GetLiveStatusCompleted += (senderAsync, eAsync) =>
                                                  {
+                                                     client.CloseAsync();
                                                      var result = new PresentationStatus();
-                                                     // Only ArgumentNullException is caught, so a missing
-                                                     // status maps to NotAvailable, but an unrecognised
-                                                     // status string still throws ArgumentException out
-                                                     // of the handler.
+                                                     // A failed call, a missing status or an unrecognised
+                                                     // status string maps to NotAvailable.
                                                      try
                                                      {
                                                          result.PlayStatus =
                                                              (PresentationPlayStatus)
                                                              Enum.Parse(typeof (PresentationPlayStatus),
-                                                                        eAsync.Result.PlayStatus, true);
+                                                                        eAsync.Error == null ? eAsync.Result.PlayStatus : null, true);
                                                      }
-                                                     catch (ArgumentNullException)
+                                                     catch (ArgumentException)
                                                      {
                                                          result.PlayStatus = PresentationPlayStatus.NotAvailable;
                                                      }
@@ -99,7 +97,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                                                      // epoch; for example 1000 becomes 1970-01-01
                                                      // 00:00:01. The DateTime is built with an
                                                      // unspecified kind, not marked as UTC.
-                                                     if (eAsync.Result.LiveStartUnixTimeInMs.HasValue)
+                                                     if (eAsync.Error == null && eAsync.Result.LiveStartUnixTimeInMs.HasValue)
                                                          result.LiveStartTime =
                                                              new DateTime(1970, 1, 1).AddMilliseconds(
                                                                  eAsync.Result.LiveStartUnixTimeInMs.Value);
@@ -115,10 +113,14 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             var client = CreateClient();
             client.GetLiveEventsCompleted += (senderAsync, eAsync) =>
                                                  {
+                                                     client.CloseAsync();
                                                      var result = new List<TimelineEvent>();
-                                                     // Result is read without checking e.Error, so a
-                                                     // failed call throws here and the callback is not
-                                                     // invoked.
+                                                     // A failed call gives the callback no events.
+                                                     if (eAsync.Error != null)
+                                                     {
+                                                         completedCallback(result);
+                                                         return;
+                                                     }
                                                      foreach (var item in eAsync.Result)
                                                      {
                                                          // The service event type is matched to
@@ -142,11 +144,12 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             var client = CreateClient();
             client.SendQuestionCompleted += (sender, e) =>
                                                 {
+                                                    client.CloseAsync();
                                                     var faultExceptionEx =
                                                         e.Error as FaultException<PlayerServiceFault>;
                                                     // A service fault becomes an unsuccessful response
                                                     // carrying the fault's message; any other error
-                                                    // falls through to reading e.Result.
+                                                    // carries the exception's message.
                                                     if (faultExceptionEx != null)
                                                     {
                                                         completedCallback(new SendQuestionResponse
@@ -158,8 +161,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                                                     }
                                                     completedCallback(new SendQuestionResponse
                                                                           {
-                                                                              Success = e.Result.Success,
-                                                                              Message = e.Result.Message
+                                                                              Success = e.Error == null && e.Result.Success,
+                                                                              Message = e.Error == null ? e.Result.Message : e.Error.Message
                                                                           });
                                                 };
             client.SendQuestionAsync(playbackTicket, ConvertQuestion(question));
@@ -170,11 +173,12 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             var client = CreateClient();
             client.SearchSlideTextCompleted += (sender, e) =>
             {
+                client.CloseAsync();
                 var faultExceptionEx = e.Error as FaultException<PlayerServiceFault>;
 
-                // On a service fault the search reports no results at all, including transcript
-                // matches that could have been found locally.
-                if (faultExceptionEx != null)
+                // On a service fault or any other error the search reports no results at all,
+                // including transcript matches that could have been found locally.
+                if (faultExceptionEx != null || e.Error != null)
                 {
                     completedCallback(new SearchPresentationTextResponse
                     {
@@ -238,6 +242,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             var client = CreateClient();
             client.GetInviteCompleted += (sender, e) =>
                                              {
+                                                 client.CloseAsync();
                                                  string userMessage = null;
                                                  var faultExceptionEx =
                                                      e.Error as FaultException<PlayerServiceFault>;
@@ -260,6 +265,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             var client = CreateClient();
             client.SendInviteCompleted += (sender, e) =>
                                               {
+                                                  client.CloseAsync();
                                                   // With no error, success and message come from the
                                                   // service; with an error, success is false and the
                                                   // exception message is passed on.
@@ -319,6 +325,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
         private void client_GetPlayerOptionsCompleted(object sender, GetPlayerOptionsCompletedEventArgs e)
         {
+            ((TorrotecPlayerServiceClient)sender).CloseAsync();
             var result = new List<OptionEntry>();
             // On error or cancellation the callback still gets an empty list, along with the error
             // and cancellation flags.
@@ -345,6 +352,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
         #endregion
 
+        /// <summary>
+        /// Each completion handler closes its client, which serves only that one call.
+        /// </summary>
         private TorrotecPlayerServiceClient CreateClient()
         {
             return PlayerServiceFactory.CreateClient(getServiceUri());

@@ -942,6 +942,14 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         /// <param name="manifest">Manifest object.</param>
         private void AfterManifestAvailable(Manifest manifest)
         {
+            // A manifest that failed to load (already logged by the data strategy) arrives as
+            // null; the presentation is then shown as not available and can be reloaded.
+            if (manifest == null)
+            {
+                this.SetApplicationState(ApplicationState.PresentationNotAvailable);
+                return;
+            }
+
             log.Append(LogLevel.Informational, "Manifest loaded.");
             log.Append(LogLevel.Informational, MakeManifestSummaryForLog(manifest));
             SetPageTitle(manifest.MetaData.Title);

@@ -59,12 +59,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                     if (manifestStream != null)
                         manifestStream.Close();
                 }
-                // On a failed parse the error is only logged and the callback is never invoked, so
-                // the waiting caller gets no answer.
+                // On a failed parse the error is logged and the callback gets a null manifest.
                 if (ex != null)
                 {
                     PlayerLog.Instance.Append(LogLevel.Error, "The manifest failed to load.", ex);
-                    return;
                 }
                 if (LoadManifestCompletedCallback != null)
                     LoadManifestCompletedCallback(manifest);
@@ -91,7 +89,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                     if (optionsStream != null)
                         optionsStream.Close();
                 }
-                // Unlike the manifest, options failures still reach the callback, with null
+                // As with the manifest, options failures still reach the callback, with null
                 // options and the exception.
                 if (ex != null)
                 {

@@ -97,6 +97,17 @@ namespace Torrotec.Tests.Jobs
         }
 
         [Fact]
+        public void ManifestThatFailsToLoad_ShowsNotAvailable_AndTheHostCanReload()
+        {
+            File.Delete(Path.Combine(player.Data, "demo", "manifest.xml"));
+
+            player.Start(Demo);
+
+            Assert.True(player.RunUntil(() => player.Host.Tree("LayoutRoot").Contains("text=\"This presentation is not available.\"")), player.Output.ToString());
+            Assert.True(((PlayerApplication)player.Host.Application.RootVisual).CanReload);
+        }
+
+        [Fact]
         public void IdentityTicket_KeptByTheFirstStart_GetsTheSecondStartItsPlaybackTicket()
         {
             player.Start(Demo);

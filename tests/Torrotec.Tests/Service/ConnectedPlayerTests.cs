@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -128,6 +129,28 @@ namespace Torrotec.Tests.Service
             string results = player.Host.Tree("SearchPanel");
             Assert.Matches("TimeText\" text=\"0:20\"\\s+TextBlock \"TypeText\" text=\"Slide\"", results);
             Assert.Matches("TimeText\" text=\"0:40\"\\s+TextBlock \"TypeText\" text=\"Slide\"", results);
+        }
+
+        [Fact]
+        public void ServiceUnreachable_EachCallStillAnswersItsCallback()
+        {
+            player.Start(Demo);
+            var strategy = new ConnectedDataStrategy(() => new Uri("http://127.0.0.1:1/PlayerService.svc"));
+            PresentationStatus status = null;
+            List<TimelineEvent> events = null;
+            SendQuestionResponse sent = null;
+            SearchPresentationTextResponse found = null;
+
+            strategy.GetLiveStatus("ticket-1", "live", result => status = result);
+            strategy.GetLiveEvents("ticket-1", 0, 60000, result => events = result);
+            strategy.SendQuestion("ticket-1", new Question { QuestionText = "Why?" }, result => sent = result);
+            strategy.SearchPresentationText("ticket-1", "revenue", null, result => found = result);
+
+            Assert.True(player.RunUntil(() => status != null && events != null && sent != null && found != null), player.Output.ToString());
+            Assert.Equal(PresentationPlayStatus.NotAvailable, status.PlayStatus);
+            Assert.Empty(events);
+            Assert.False(sent.Success);
+            Assert.Empty(found.Results);
         }
 
         [Fact]
