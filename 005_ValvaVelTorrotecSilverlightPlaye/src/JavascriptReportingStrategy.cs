@@ -18,7 +18,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 // raised.
                 if (HtmlPage.IsEnabled)
                 {
-                    HtmlPage.Window.CreateInstance("ReportClose");
+                    HtmlPage.Window.CreateInstance("ReportClose", playbackTicket);
                 }
             }
             catch (Exception e)
@@ -37,7 +37,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 {
                     // A null viewType throws here and is caught below, so the open goes
                     // unreported.
-                    HtmlPage.Window.CreateInstance("ReportOpen", playbackTicket, viewType.Namespace, playStatus.ToString(), isEmbedded);
+                    HtmlPage.Window.CreateInstance("ReportOpen", playbackTicket, viewType.FullName, playStatus.ToString(), isEmbedded);
                 }
             }
             catch (Exception e)

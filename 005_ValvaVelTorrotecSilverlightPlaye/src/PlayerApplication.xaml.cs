@@ -349,9 +349,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             }
 
             IPlayerView viewToUse = view;
-            // A pop-out replaces the requested view with its fullscreen view type as the main
-            // view.
-            if ( IsPopOut ) {
+            // A pop-out replaces the requested view with its fullscreen view type, when it has
+            // one, as the main view.
+            if ( IsPopOut && viewToUse.FullScreenPlayer != null ) {
                 viewToUse = (IPlayerView)Activator.CreateInstance(viewToUse.FullScreenPlayer);
             }
 
@@ -1150,23 +1150,22 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 }
 
                 // These checks run in a fixed order, and the first flag set decides the state
-                // shown. They change only the view state, not appState, so CanReload stays false
-                // afterwards.
+                // shown. The load ends there, so CanReload is true afterwards.
                 if (this.NotAvailable)
                 {
-                    this.view.SetApplicationState(ApplicationState.PresentationNotAvailable);
+                    this.SetApplicationState(ApplicationState.PresentationNotAvailable);
                     return;
                 }
 
                 if (this.NotAuthorized)
                 {
-                    this.view.SetApplicationState(ApplicationState.NotAuthorized);
+                    this.SetApplicationState(ApplicationState.NotAuthorized);
                     return;
                 }
 
                 if (this.ConnectionLimitExceeded)
                 {
-                    this.view.SetApplicationState(ApplicationState.ConnectionLimitExceeded);
+                    this.SetApplicationState(ApplicationState.ConnectionLimitExceeded);
                     return;
                 }
 
@@ -1723,8 +1722,13 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                             fsPlayerView.SetApplicationState(ApplicationState.Initializing);
                             fsPlayerView.ViewModelAttached(this.viewModel);
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            // A view that failed to set up is neither shown nor kept.
+                            log.Append(LogLevel.Error, "Failed to create the fullscreen view.", ex);
+                            if (this.fullScreenPlayer != null)
+                                this.gridFullScreenPlayer.Children.Remove(this.fullScreenPlayer);
+                            this.fullScreenPlayer = null;
                         }
                     }
 
@@ -1856,6 +1860,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         private void ShowLogin()
         {
             log.Append(LogLevel.Informational, "Showing login...");
+            // The load ends here; the view keeps its state, and appState records that no load is
+            // under way, so CanReload is true.
+            this.appState = ApplicationState.NotAuthorized;
             this.view.ShowLogin(this.LoginUrl, this.IFrameTarget);
         }
 
@@ -1873,11 +1880,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 {
                     if (result.NotAuthorized)
                     {
-                        this.view.SetApplicationState(ApplicationState.NotAuthorized);
+                        this.SetApplicationState(ApplicationState.NotAuthorized);
                     }
                     else if (result.ConnectionLimitExceeded)
                     {
-                        this.view.SetApplicationState(ApplicationState.ConnectionLimitExceeded);
+                        this.SetApplicationState(ApplicationState.ConnectionLimitExceeded);
                     }
                     else
                     {

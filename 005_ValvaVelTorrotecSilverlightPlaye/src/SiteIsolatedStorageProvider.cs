@@ -15,7 +15,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 // user has turned storage off, means disabled.
                 try
                 {
-                    GetStorage();
+                    GetStorage().Dispose();
                     return true;
                 }
                 catch (IsolatedStorageException)

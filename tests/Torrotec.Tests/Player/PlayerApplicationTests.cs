@@ -134,6 +134,28 @@ namespace Torrotec.Tests.Player
             Assert.Equal(position, adapter.Position);
         }
 
+        [Fact]
+        public void NotAvailable_EndsTheLoad_SoTheHostCanReload()
+        {
+            PlayerApplication player = Start("id=demo-1,manifest=Manifest.xml,playerservice=PlayerService.svc,playbackticket=ticket-1,isstandalone=true,notavailable=true");
+            HostClock.Advance(TimeSpan.FromSeconds(1));
+            var playerView = (PlayerTestView)((Grid)player.FindName("GridPlayerContainer")).Children[0];
+            Assert.Equal(ApplicationState.PresentationNotAvailable, playerView.State);
+
+            Assert.True(player.CanReload);
+            player.Reload();
+            HostClock.Advance(TimeSpan.FromSeconds(1));
+            Assert.Equal(ApplicationState.PresentationNotAvailable, playerView.State);
+        }
+
+        [Fact]
+        public void JavascriptReporting_NamesTheOpenedViewToThePage()
+        {
+            new JavascriptReportingStrategy().ReportViewOpen("ticket-1", typeof(PlayerTestView), PresentationPlayStatus.OnDemand, false);
+
+            Assert.Contains("new ReportOpen(ticket-1, Torrotec.Tests.Player.PlayerTestView, OnDemand, False)", page.Calls);
+        }
+
         /// <summary>
         /// The header of an MP4 file (ftyp, then moov holding mvhd) of the given duration.
         /// </summary>

@@ -36,7 +36,7 @@ namespace Torrotec.Tests.Player
 
         public object Navigate(Uri uri, string target, string features) { Calls.Add("navigate " + uri); return null; }
 
-        public ScriptObject CreateInstance(string typeName, object[] args) { Calls.Add("new " + typeName); return null; }
+        public ScriptObject CreateInstance(string typeName, object[] args) { Calls.Add("new " + typeName + "(" + string.Join(", ", args) + ")"); return null; }
 
         public object PopupWindow(Uri uri, string target, HtmlPopupWindowOptions options) { return null; }
     }
