@@ -480,8 +480,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 					if (index >= childrenMinIndex && index <= childrenMaxIndex)
 					{
 						// This assumes Children holds consecutive logical indexes starting at
-						// childrenMinIndex, so a logical index maps straight to a child position.
-						var image = (CustomImageControl)Children[index - childrenMinIndex];
+						// childrenMinIndex, so a logical index maps straight to a child position,
+						// behind the ones prepended above.
+						var image = (CustomImageControl)Children[index - childrenMinIndex + prepended];
 						image.SlideTooltip = slideTitle;
 						if (image.Source == null)
 						{

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Threading;
 using ValvaVel.Torrotec.SilverlightPlayer.Controls;
+using ValvaVel.Torrotec.SilverlightPlayer.Core;
 using Xunit;
 
 namespace Torrotec.Tests.PlayerControls
@@ -39,6 +41,21 @@ namespace Torrotec.Tests.PlayerControls
 
             Assert.Equal("Outlook", player.ViewModel.CurrentSlideTitle);
             Assert.Equal(new[] { false, false, true }, thumbnails.Select(t => t.HasSelection));
+        }
+
+        [Fact]
+        public void ScrollingBack_PrependsThumbnails_AndKeepsEachShownOneOnItsOwnSlide()
+        {
+            var filmstrip = player.Show(new SlideNavigationControl { Width = 600, Height = 60 });
+            var image = player.ViewModel.CurrentPage[0].FirstSlide.ImageUri;
+            var slides = Enumerable.Range(0, 20).Select(i => (ISlide)new Slide { Title = "Slide " + i, Time = i, ImageUri = image }).ToList();
+            filmstrip.Slides = new ObservableCollection<SlideItem>(slides.Select((slide, i) => new SlideItem(slides, i)));
+
+            filmstrip.LogicalScrollPosition = 12;
+            filmstrip.LogicalScrollPosition = 6;
+
+            var thumbnails = filmstrip.Children.OfType<CustomImageControl>().ToList();
+            Assert.Equal(Enumerable.Range(4, 13).Select(i => "Slide " + i), thumbnails.Select(t => t.SlideTooltip));
         }
     }
 }
