@@ -278,10 +278,14 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
         private void HandleZoomedAllOut()
         {
             // The slide is hidden only when zoomed out with the transparency option on. Zooming in
-            // always shows it again.
+            // or turning the option off shows it again.
             if (TransparentWhenZoomedOut)
             {
                 slide.Hide();
+            }
+            else
+            {
+                slide.Show();
             }
             VisualStateManager.GoToState(this, "TinyHUDVisible", true);
         }

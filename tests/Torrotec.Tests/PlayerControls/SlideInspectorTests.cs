@@ -48,5 +48,17 @@ namespace Torrotec.Tests.PlayerControls
             Assert.Equal("50%", percentage.Text);
             Assert.Equal(new Rect(0, 0, 32, 24), new Rect(Canvas.GetLeft(slide), Canvas.GetTop(slide), slide.Width, slide.Height));
         }
+
+        [Fact]
+        public void TransparentWhenZoomedOut_HidesTheFittedSlide_AndTurnedOffShowsItAgain()
+        {
+            var inspector = player.Show(new SlideInspector { SlideAspectRatio = 4.0 / 3.0, TransparentWhenZoomedOut = true });
+            inspector.Arrange(new Rect(0, 0, 32, 24));
+            var canvas = ControlsPlayer.Part<Canvas>(inspector, "SlideCanvas");
+            Assert.Equal(0, canvas.Opacity);
+
+            inspector.TransparentWhenZoomedOut = false;
+            Assert.Equal(1, canvas.Opacity);
+        }
     }
 }
