@@ -477,7 +477,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 
         /// <summary>
         /// Returns the total seconds, or 0 for text the pattern rejects. Missing hours or minutes
-        /// count as 0. TimeSpan carries any overflow, so minutes 0 and seconds 90 give 90.
+        /// count as 0. Minutes and seconds carry over, so minutes 0 and seconds 90 give 90. Any
+        /// number of hour digits is read; a time past what playFrom's milliseconds can hold stops
+        /// there, which is still past the end of any presentation.
         /// </summary>
         private int ParseTimeNew(string text)
         {
@@ -487,13 +489,13 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
                 return 0;
             }
 
-            var getNumericPart = new Func<string, int>(part => string.IsNullOrEmpty(part) ? 0 : int.Parse(part));
-            var timeSpan = new TimeSpan(
-                    getNumericPart(match.Groups[1].Value),
-                    getNumericPart(match.Groups[2].Value),
-                    getNumericPart(match.Groups[3].Value));
+            var getNumericPart = new Func<string, double>(part => string.IsNullOrEmpty(part) ? 0 : double.Parse(part));
+            var totalSeconds =
+                    getNumericPart(match.Groups[1].Value) * 3600 +
+                    getNumericPart(match.Groups[2].Value) * 60 +
+                    getNumericPart(match.Groups[3].Value);
 
-            return Convert.ToInt32(timeSpan.TotalSeconds);
+            return Convert.ToInt32(Math.Min(totalSeconds, int.MaxValue / 1000));
         }
 
         private string FormatTime(double seconds)

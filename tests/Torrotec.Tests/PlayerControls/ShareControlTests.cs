@@ -62,5 +62,24 @@ namespace Torrotec.Tests.PlayerControls
             Assert.Equal(new[] { "bob@example.com", "carol@example.com" }, invite.ToAddresses);
             Assert.Equal(messageBox.Text, invite.MessageBody);
         }
+
+        [Fact]
+        public void AStartTimeWithManyHourDigits_IsReportedPastTheEnd()
+        {
+            var share = player.Show(new ShareControl());
+            ControlsPlayer.Bind(share, ShareControl.GetInvitationCommandProperty, "GetInvitation");
+            ControlsPlayer.Bind(share, ShareControl.GetInvitationResultProperty, "GetInvitationResult");
+            ControlsPlayer.Bind(share, ShareControl.PlayStatusProperty, "PlayStatus");
+            ControlsPlayer.Bind(share, ShareControl.DurationProperty, "Duration");
+            share.IsActive = true;
+            var fromBox = ControlsPlayer.Part<TextBox>(share, "FromBox");
+            ControlsPlayer.RunUntil(() => fromBox.Text.Length > 0);
+
+            ControlsPlayer.Part<TextBox>(share, "ToBox").Text = "bob@example.com";
+            ControlsPlayer.Part<TextBox>(share, "TimeBox").Text = "99999999999:00:00";
+            ControlsPlayer.Part<ButtonBase>(share, "SendButton").PerformClick();
+
+            Assert.Contains("The start time is past the end of the presentation.", ControlsPlayer.Part<TextBlock>(share, "ErrorText").Text);
+        }
     }
 }
