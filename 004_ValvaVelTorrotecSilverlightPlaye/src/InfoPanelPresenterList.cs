@@ -14,9 +14,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
     public class InfoPanelPresenterList : Control
     {
         /// <summary>
-        /// Assigning a new list replaces the items and picks the first presenter as active if none
-        /// is active yet; changing entries inside the same list raises no change and is not picked
-        /// up.
+        /// Assigning a new list replaces the items and picks its first presenter as active;
+        /// changing entries inside the same list raises no change and is not picked up.
         /// </summary>
         public static readonly DependencyProperty PresentersProperty =
             DependencyProperty.Register("Presenters", typeof(List<Presenter>), typeof(InfoPanelPresenterList),
@@ -68,9 +67,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
                                         null);
 
         /// <summary>
-        /// Survives a later Presenters change, so after a new list is set the first presenter is
-        /// not picked automatically and the old item stays referenced until another presenter is
-        /// set.
+        /// Cleared when a new Presenters list is set, since the old item belongs to the old list.
         /// </summary>
         private PresenterItem activePresenterItem;
 
@@ -180,8 +177,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 
                 PresenterItems = presenterItems;
 
-                // The first presenter becomes active only while nothing is active yet, so an
-                // existing selection is kept across list changes.
+                // The old list's item and image go with it; the first presenter of the new list
+                // becomes active.
+                activePresenterItem = null;
+                CurrentPresenterImage = null;
                 if (activePresenterItem == null && Presenters != null && Presenters.Count > 0)
                 {
                     SetActivePresenter(Presenters.First());

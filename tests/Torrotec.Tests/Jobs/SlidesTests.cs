@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Torrotec.Tests.Service;
+using ValvaVel.Torrotec.SilverlightPlayer.Controls;
 using ValvaVel.Torrotec.SilverlightPlayer.Controls.StageControl;
+using ValvaVel.Torrotec.SilverlightPlayer.Core;
 using Xunit;
 
 namespace Torrotec.Tests.Jobs
@@ -161,6 +164,9 @@ namespace Torrotec.Tests.Jobs
             Assert.Contains("text=\"Ada Lovelace\"", info);
             player.Host.Execute("click InfoPanel/Button[1]");
             Assert.Contains("/Presentation/demo/babbage.png", player.Host.Tree("InfoPanel/Image"));
+            var presenters = (InfoPanelPresenterList)player.Host.Find("InfoPanel/InfoPanelPresenterList");
+            presenters.Presenters = new List<Presenter> { new Presenter { FirstName = "Grace", LastName = "Hopper", ImageUrl = "/Presentation/demo/hopper.png" } };
+            Assert.Contains("/Presentation/demo/hopper.png", player.Host.Tree("InfoPanel/Image"));
             player.Host.Execute("key I");
             Assert.Contains("InfoPanel \"InfoPanel\" [Collapsed]", player.Host.Tree("SidePanels"));
 
