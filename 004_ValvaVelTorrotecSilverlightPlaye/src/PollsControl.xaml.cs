@@ -359,8 +359,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             if (isWaitingForPostSubmitDataRefresh && wasTemplateApplied)
             {
                 isWaitingForPostSubmitDataRefresh = false;
-                // CurrentPoll was set when the form opened, so the thanks page shows the poll just
-                // answered even though Polls now holds new objects.
+                // Polls now holds new objects, so the poll just answered is taken from them; the
+                // one from the form stays when the refresh brought no such poll.
+                this.CurrentPoll = (this.Polls == null ? null : FindPoll(this.CurrentPoll.Id)) ?? this.CurrentPoll;
                 PollThanksPage.Poll = this.CurrentPoll;
                 VisualStateManager.GoToState(this, "PollThanks", true);
             }
