@@ -425,12 +425,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             var time = string.Join(":", parts.ToArray());
 
             TimeSpan span;
-            TimeSpan.TryParse(time, out span);
+            bool parsed = TimeSpan.TryParse(time, out span);
 
-            // A failed TimeSpan.TryParse leaves span at zero, so a zero result is accepted only
-            // when the padded text is literally "00:00:00". Any other text that comes out as zero
-            // seconds is reported as unparseable with -1.
-            if (Convert.ToInt32(span.TotalSeconds) == 0 && time != "00:00:00")
+            // Text that TimeSpan.TryParse rejects, such as seconds past 59, is reported as
+            // unparseable with -1. A zero time is 0 however it is padded, so "0:00" is accepted.
+            if (!parsed)
             {
                 return -1;
             }
