@@ -210,11 +210,13 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 
         /// <summary>
         /// Each incoming run joins the first accumulated run it touches, otherwise it is appended.
-        /// One pass can leave two accumulated runs overlapping when a later run bridges them.
+        /// The runs are taken in start order, so a run can only touch the last accumulated one and
+        /// a run bridging two earlier ones cannot leave them overlapping.
         /// </summary>
         private List<ProtoRun> ReduceProtoRuns(List<ProtoRun> protoRuns)
         {
             var result = new List<ProtoRun>();
+            protoRuns.Sort();
 
             foreach (var pr in protoRuns)
             {
