@@ -23,7 +23,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             // A loop rather than a single removal, so the count still drops to the limit after
             // Limit is lowered; with a limit of zero or less, every existing item is removed
             // before the add.
-            while (Count >= Limit)
+            while (Count > 0 && Count >= Limit)
             {
                 Dequeue();
             }
