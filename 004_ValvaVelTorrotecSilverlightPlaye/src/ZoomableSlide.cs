@@ -191,6 +191,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 				                                                             		if (PlayerApplication.InstanceFor(this.container).DataStrategy is StandAloneDataStrategy)
 				                                                             		{
 				                                                             			completedCallback(bitmapSource);
+				                                                             			return;
 				                                                             		}
 
 				                                                             		if (uri.IsAbsoluteUri)
