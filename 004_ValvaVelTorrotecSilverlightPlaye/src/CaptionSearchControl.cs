@@ -242,7 +242,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             // then switches to it, letting the old list stay visible during the transition.
             resultListIndex ^= 1;
 
-            ShowResults(results, resultListIndex);
+            ShowResults(results, resultListIndex, terms[0]);
         }
 
         /*
@@ -260,10 +260,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             }
         }
 
-        void ShowResults(List<CaptionSearchResult> results, int listIndex)
+        void ShowResults(List<CaptionSearchResult> results, int listIndex, string searchTerm)
         {
             ResultCountText.Inlines.Clear();
-            List<Inline> rcTexts = GetResultCountText(results.Count, QueryTextBox.Text);
+            List<Inline> rcTexts = GetResultCountText(results.Count, searchTerm);
             foreach (Inline rt in rcTexts)
             {
                 ResultCountText.Inlines.Add(rt);
