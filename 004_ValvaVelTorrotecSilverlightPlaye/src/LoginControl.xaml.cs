@@ -92,7 +92,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
         public string Status
         {
             get { return status; }
-            set { status = value; }
+            set { status = value; TextBlockStatus.Text = value; }
         }
 
         private void ButtonSignIn_Click(object sender, RoutedEventArgs e)
