@@ -185,7 +185,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 				}
 
 				int cookie = imagePool.BeginAsyncFetch();
-				retrievingImage.BeginFetchAsyncImage(uri.AbsoluteUri, cookie, (bitmapSource, cookieInCallback) =>
+				retrievingImage.BeginFetchAsyncImage(uri.OriginalString, cookie, (bitmapSource, cookieInCallback) =>
 				                                                             {
 				                                                             		// Stand-alone players don't necessarily use absolute URIs for slide assets.
 				                                                             		if (PlayerApplication.InstanceFor(this.container).DataStrategy is StandAloneDataStrategy)
