@@ -1,5 +1,5 @@
 // Stand-in for the player's web service: the data contracts that ITorrotecPlayerService puts on the
-// wire, with the names, namespaces and member names the player's client (005's
+// wire, with the names, namespaces and member names the player's client (the player core's
 // TorrotecPlayerService/DataContracts.cs) reads. DataContractSerializer writes and reads them, so the
 // XML is the one WCF makes (members in alphabetical order, i:nil for nulls, enum members by name).
 using System;
@@ -124,7 +124,7 @@ namespace PlayerService
 
     /// <summary>
     /// A refusal: answered as a SOAP fault whose code names the service's exception (the names that
-    /// 008's ServiceExceptionTranslator maps) and whose detail is a PlayerServiceFault.
+    /// ValvaVel.Silverlight.Core's ServiceExceptionTranslator maps) and whose detail is a PlayerServiceFault.
     /// </summary>
     public class ServiceFaultException : Exception
     {

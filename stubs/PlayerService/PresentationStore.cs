@@ -1,6 +1,6 @@
 // Stand-in for the player's web service: its data, read from the data folder on each request (so a
 // test or a user may edit it while the service runs). A folder per presentation (or player) id:
-//   manifest.xml      the player's manifest (005's Manifest format), served to the player;
+//   manifest.xml      the player's manifest (the player core's Manifest format), served to the player;
 //   options.xml       <Options><Option Key="EnableSearch">true</Option>...</Options>;
 //   slides.xml        <Slides><Slide Time="seconds">text read from the slide</Slide>...</Slides> for the
 //                     slide-text search (without it, the manifest's slides' texts);

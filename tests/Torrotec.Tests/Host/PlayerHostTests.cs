@@ -10,7 +10,7 @@ using Xunit;
 namespace Torrotec.Tests.Host
 {
     /// <summary>
-    /// The full-screen player as the plug-in runs it: the host loads the .xap that 006's build makes,
+    /// The full-screen player as the plug-in runs it: the host loads the .xap that the application's build makes,
     /// in stand-alone mode on the host's sample presentation (90 s of MP4 header, two slides), and the
     /// tests act as the user and the page through the host's commands.
     /// </summary>

@@ -102,7 +102,7 @@ namespace Torrotec.Tests.Service
                 Directory.Delete(Data, true);
         }
 
-        /// <summary>The package beside the tests (a shared output folder), else in 006's own output folder.</summary>
+        /// <summary>The package beside the tests (a shared output folder), else in the application's own output folder.</summary>
         internal static string FindPackage()
         {
             string beside = Path.Combine(AppContext.BaseDirectory, PackageName);
@@ -113,7 +113,7 @@ namespace Torrotec.Tests.Service
                 if (!File.Exists(Path.Combine(dir.FullName, "Torrotec.sln")))
                     continue;
                 string outputPath = Path.GetRelativePath(Path.Combine(dir.FullName, "tests", "Torrotec.Tests"), AppContext.BaseDirectory);
-                string package = Path.Combine(dir.FullName, "006_ValvaVelTorrotecSilverlightPlaye", outputPath, PackageName);
+                string package = Path.Combine(dir.FullName, "ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer", outputPath, PackageName);
                 if (File.Exists(package))
                     return package;
             }
