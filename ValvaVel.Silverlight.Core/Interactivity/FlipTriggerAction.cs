@@ -75,27 +75,27 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                 if (root == null)
                     return;
 
-                UIElement ele1 = FindChildByName(root, FrontElementName);
-                UIElement ele2 = FindChildByName(root, BackElementName);
+                UIElement frontElement = FindChildByName(root, FrontElementName);
+                UIElement backElement = FindChildByName(root, BackElementName);
 
-                if (ele1 == null || ele2 == null)
+                if (frontElement == null || backElement == null)
                     return;
 
-                var planeProjection1 = new PlaneProjection {CenterOfRotationY = 0.51};
-                ele1.Projection = planeProjection1;
-                ele1.RenderTransformOrigin = new Point(0.5, 0.5);
+                var frontProjection = new PlaneProjection {CenterOfRotationY = 0.51};
+                frontElement.Projection = frontProjection;
+                frontElement.RenderTransformOrigin = new Point(0.5, 0.5);
 
                 // The back face starts turned 180 degrees (about X for a vertical flip, below) so it
                 // reads the right way round once the container has turned 180.
-                var planeProjection2 = new PlaneProjection {CenterOfRotationY = 0.51, RotationY = 180};
+                var backProjection = new PlaneProjection {CenterOfRotationY = 0.51, RotationY = 180};
 
-                ele2.Projection = planeProjection2;
-                ele2.RenderTransformOrigin = new Point(0.5, 0.5);
+                backElement.Projection = backProjection;
+                backElement.RenderTransformOrigin = new Point(0.5, 0.5);
 
-                var planeProjection3 = new PlaneProjection {CenterOfRotationY = 0.51};
+                var flipProjection = new PlaneProjection {CenterOfRotationY = 0.51};
 
                 AssociatedObject.RenderTransformOrigin = new Point(0.5, 0.5);
-                AssociatedObject.Projection = planeProjection3;
+                AssociatedObject.Projection = flipProjection;
 
                 double endRot = 0, startRot = 180;
                 string property = "RotationY";
@@ -128,22 +128,22 @@ namespace ValvaVel.Silverlight.Core.Interactivity
                 // The back face is turned about the container's axis.
                 if (property == "RotationX")
                 {
-                    planeProjection2.RotationY = 0;
-                    planeProjection2.RotationX = 180;
+                    backProjection.RotationY = 0;
+                    backProjection.RotationX = 180;
                 }
 
                 // Forward runs from endRot to startRot and backward reverses it. For LeftToRight,
                 // forward is 0→180 and backward is 180→0.
-                sbF.Children.Add(CreateDoubleAnimation(planeProjection3, property, endRot, startRot, Duration));
-                sbB.Children.Add(CreateDoubleAnimation(planeProjection3, property, startRot, endRot, Duration));
+                sbF.Children.Add(CreateDoubleAnimation(flipProjection, property, endRot, startRot, Duration));
+                sbB.Children.Add(CreateDoubleAnimation(flipProjection, property, startRot, endRot, Duration));
 
                 // Forward hides the front and shows the back, and backward does the opposite. The
                 // swap happens while the face is edge-on.
-                sbF.Children.Add(CreateVisibilityAnimation(ele1, Duration, false));
-                sbB.Children.Add(CreateVisibilityAnimation(ele1, Duration, true));
+                sbF.Children.Add(CreateVisibilityAnimation(frontElement, Duration, false));
+                sbB.Children.Add(CreateVisibilityAnimation(frontElement, Duration, true));
 
-                sbF.Children.Add(CreateVisibilityAnimation(ele2, Duration, true));
-                sbB.Children.Add(CreateVisibilityAnimation(ele2, Duration, false));
+                sbF.Children.Add(CreateVisibilityAnimation(backElement, Duration, true));
+                sbB.Children.Add(CreateVisibilityAnimation(backElement, Duration, false));
             }
 
             // The first call plays forward. Every later call toggles direction, even if the
