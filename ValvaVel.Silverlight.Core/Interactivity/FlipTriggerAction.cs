@@ -213,11 +213,11 @@ namespace ValvaVel.Silverlight.Core.Interactivity
             // edge-on point: 1-(1-t)^3 = 0.5 gives t = 1 - 0.5^(1/3) ≈ 0.206 of the duration. For
             // 1 s that is about 0.206 s. Duration.TimeSpan throws when Duration is Automatic or
             // Forever, so Duration must hold a time span (1 s unless set).
-            var disListTime = TimeSpan.FromSeconds((Math.Pow(0.5, 1.0/3.0) - 1)*-duration.TimeSpan.TotalSeconds);
+            var swapTime = TimeSpan.FromSeconds((Math.Pow(0.5, 1.0/3.0) - 1)*-duration.TimeSpan.TotalSeconds);
 
             animation.KeyFrames.Add(new DiscreteObjectKeyFrame
                                         {
-                                            KeyTime = disListTime,
+                                            KeyTime = swapTime,
                                             Value = visible ? Visibility.Visible : Visibility.Collapsed
                                         });
             Storyboard.SetTargetProperty(animation, new PropertyPath("Visibility"));
