@@ -30,7 +30,7 @@ namespace ValvaVel.Silverlight.Core
 
                     if (caseParams.ContainsKey(piName))
                     {
-                        string pr = pi.PropertyType.Name;
+                        string typeName = pi.PropertyType.Name;
 
                         // Nullable properties are converted using their underlying type name, so
                         // an int? is parsed as Int32.
@@ -39,12 +39,12 @@ namespace ValvaVel.Silverlight.Core
                             Type[] generics = pi.PropertyType.GetGenericArguments();
                             if (generics.Length > 0)
                             {
-                                pr = generics[0].Name;
+                                typeName = generics[0].Name;
                             }
                         }
 
                         string value = caseParams[piName];
-                        switch (pr)
+                        switch (typeName)
                         {
                             case "String":
                                 pi.SetValue(initParams, value, null);
