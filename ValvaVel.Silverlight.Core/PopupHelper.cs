@@ -70,10 +70,10 @@ namespace ValvaVel.Silverlight.Core
             {
                 // The button is never added to the visual tree; it is clicked through its
                 // automation peer so the browser sees an ordinary hyperlink navigation.
-                HyperlinkButton lbb = new HyperlinkButton();
-                lbb.NavigateUri = uri;
-                lbb.TargetName = target;
-                AutomationPeer peer = FrameworkElementAutomationPeer.CreatePeerForElement(lbb);
+                HyperlinkButton linkButton = new HyperlinkButton();
+                linkButton.NavigateUri = uri;
+                linkButton.TargetName = target;
+                AutomationPeer peer = FrameworkElementAutomationPeer.CreatePeerForElement(linkButton);
                 IInvokeProvider invokeProv = (IInvokeProvider)peer.GetPattern(PatternInterface.Invoke);
                 invokeProv.Invoke();
             }
