@@ -394,10 +394,10 @@ namespace ValvaVel.Silverlight.Controls
                     int childCount = VisualTreeHelper.GetChildrenCount(parent);
                     for (int count = 0; count < childCount; count++)
                     {
-                        ImageButton group = VisualTreeHelper.GetChild(parent, count) as ImageButton;
-                        if (group != null && group != this && group.GroupName == this.GroupName)
+                        ImageButton sibling = VisualTreeHelper.GetChild(parent, count) as ImageButton;
+                        if (sibling != null && sibling != this && sibling.GroupName == this.GroupName)
                         {
-                            group.IsChecked = false;
+                            sibling.IsChecked = false;
                         }
                     }
                 }

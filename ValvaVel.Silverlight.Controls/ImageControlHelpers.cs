@@ -89,12 +89,12 @@ namespace ValvaVel.Silverlight.Controls
         
         private static Stream GetResourceStream(Type type, string resourcePath)
         {
-            var assemblies = type.Assembly.GetManifestResourceNames();
+            var resourceNames = type.Assembly.GetManifestResourceNames();
             // The manifest name is built as namespace plus path with slashes as dots, for example
             // "images/play.png" becomes "<Namespace>.images.play.png". The match is
             // case-insensitive.
             string resourceName = type.Namespace + "." + resourcePath.Replace('/', '.');
-            foreach (string assemblyResourceName in assemblies)
+            foreach (string assemblyResourceName in resourceNames)
             {
                 if (assemblyResourceName.ToLower() == resourceName.ToLower())
                 {

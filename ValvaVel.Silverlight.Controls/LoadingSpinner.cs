@@ -253,15 +253,15 @@ namespace ValvaVel.Silverlight.Controls
         private Timeline CreatePulseAnimation(FrameworkElement element, int ordinal, int count, double cycleDuration)
         {
             DoubleAnimationUsingKeyFrames opacityAnimation = new DoubleAnimationUsingKeyFrames();
-            // Stagger in seconds despite the name; with 2.0 s and 9 elements each element starts
+            // Stagger in seconds; with 2.0 s and 9 elements each element starts
             // about 0.22 s after the previous one.
-            double msOffset = cycleDuration / count;
-            opacityAnimation.BeginTime = TimeSpan.FromSeconds(msOffset * ordinal);
+            double secondsOffset = cycleDuration / count;
+            opacityAnimation.BeginTime = TimeSpan.FromSeconds(secondsOffset * ordinal);
             opacityAnimation.RepeatBehavior = RepeatBehavior.Forever;
             
             opacityAnimation.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0)), Value = 0 });
             // Fades in over one stagger step, then fades out slowly until 90% of the cycle.
-            opacityAnimation.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(msOffset)), Value = 1 });
+            opacityAnimation.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(secondsOffset)), Value = 1 });
             opacityAnimation.KeyFrames.Add(new SplineDoubleKeyFrame() { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(cycleDuration * 0.9)), Value = 0 });
             // Holds at 0 for the last 10% of the cycle, giving the pause while hidden before
             // repeating.

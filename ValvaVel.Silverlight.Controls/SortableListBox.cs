@@ -205,14 +205,14 @@ namespace ValvaVel.Silverlight.Controls
 
                 // DragRegion is tested in the item's own coordinates. A press outside it clears
                 // dragContainer, so the mouse moves that follow are ignored.
-                Point absolutePos = e.GetPosition(dragContainer);
+                Point relativePos = e.GetPosition(dragContainer);
                 if (DragRegion.IsEmpty)
                 {
                     BeginDrag(e.GetPosition(null));
                 }
                 else
                 {
-                    if (IsInBounds(absolutePos, DragRegion))
+                    if (IsInBounds(relativePos, DragRegion))
                     {
                         BeginDrag(e.GetPosition(null));
                     }
