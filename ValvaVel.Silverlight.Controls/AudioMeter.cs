@@ -53,7 +53,7 @@ namespace ValvaVel.Silverlight.Controls
         /// </summary>
         public static readonly DependencyProperty FloorProperty =
             DependencyProperty.Register("Floor", typeof(AudioMeter.FloorMode), typeof(AudioMeter),
-            new PropertyMetadata((AudioMeter.FloorMode)FloorMode.Peak42, new PropertyChangedCallback(OnFloorChanged)));
+            new PropertyMetadata(FloorMode.Peak42, new PropertyChangedCallback(OnFloorChanged)));
 
         /// <summary>
         /// Identifies the LowAudio dependency property.
@@ -426,7 +426,7 @@ namespace ValvaVel.Silverlight.Controls
                             // Sets the label's position in proportion to i/floor across the span,
                             // then shifts it up by half a label height so the label is centred on
                             // its tick.
-                            item.Margin = new Thickness(0, (((double)i/(double)floor) * (dbSpan)) - (fixedLabel.DesiredSize.Height/2.0), 0, 0);
+                            item.Margin = new Thickness(0, (((double)i/floor) * (dbSpan)) - (fixedLabel.DesiredSize.Height/2.0), 0, 0);
                                 item.Height = fixedLabel.DesiredSize.Height;
                             dbLabelContainer.Children.Add(item);
                         }
