@@ -493,7 +493,6 @@ namespace ValvaVel.Silverlight.Controls
         /// <param name="clip">If true, ensure that the location is only returned if it's within the bounds of the meter.</param>
         public static double GetRelativeFloorLocation(double level, FloorMode mode, bool clip)
         {
-            double rv = 0.0;
             double floor = FloorFromMode(mode);
 
             if (floor > 0)
@@ -527,7 +526,7 @@ namespace ValvaVel.Silverlight.Controls
                 }
             }
 
-            return rv;
+            return 0.0;
         }
         #endregion
 

@@ -104,14 +104,13 @@ namespace ValvaVel.Silverlight.Controls
 
             innerImage = GetTemplateChild("InnerImage") as Image;
 
-            var img = innerImage;
-            if (img != null)
+            if (innerImage != null)
             {
                 innerImage.ImageFailed += InnerImage_ImageFailed;
                 innerImage.ImageOpened += InnerImage_ImageOpened;
 
-                if (img.Stretch != this.Stretch)
-                    img.Stretch = this.Stretch;
+                if (innerImage.Stretch != this.Stretch)
+                    innerImage.Stretch = this.Stretch;
 
                 // A Source set before the template existed had no image to load into, so it is
                 // applied now.

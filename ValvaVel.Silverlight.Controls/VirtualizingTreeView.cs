@@ -149,8 +149,7 @@ namespace ValvaVel.Silverlight.Controls
         {
             // Wrappers are never VirtualizingTreeView instances, so every row gets a
             // VirtualizingTreeViewItem from GetContainerForItemOverride.
-            bool result = item is VirtualizingTreeView;
-            return result;
+            return item is VirtualizingTreeView;
         }
 
         /// <summary>
@@ -165,8 +164,7 @@ namespace ValvaVel.Silverlight.Controls
         {
             // The container keeps a reference to this tree so it can edit FlattenedList and raise
             // the expand and collapse events.
-            VirtualizingTreeViewItem result = new VirtualizingTreeViewItem(this);
-            return result;
+            return new VirtualizingTreeViewItem(this);
         }
 
         /// <summary>
