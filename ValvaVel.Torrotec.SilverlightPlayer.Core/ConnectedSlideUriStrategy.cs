@@ -23,11 +23,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             string slideName = string.Format(imageName, index + 1);
 
             const string nonPlaybackTicketFormat =  "{0}/Presentation/{1}/{2}";
-            const string anonymousFormat = "{0}/Presentation/{1}/{2}?playbackTicket={3}";
+            const string playbackTicketFormat = "{0}/Presentation/{1}/{2}?playbackTicket={3}";
 
-            // The names are swapped: the "anonymous" format is the one that adds playbackTicket,
-            // used when anonymous access is not allowed.
-            string newFormat = manifest.AnonymousAccessAllowed ? nonPlaybackTicketFormat : anonymousFormat;
+            string newFormat = manifest.AnonymousAccessAllowed ? nonPlaybackTicketFormat : playbackTicketFormat;
             var slideUri = String.Format(newFormat, manifest.PresentationDataUrl, manifest.Id, slideName, manifest.SlidePlaybackTicketId);
             
             // A leading "/" in PresentationDataUrl makes the path resolve from the server root.
