@@ -58,13 +58,13 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
         public double Retrieve(string presentationId)
         {
             if (!storageProvider.IsStorageEnabled)
-                return 0.0;
+                return DefaultPositionValue;
 
             IsolatedStorageFile store = storageProvider.GetStorage();
             Bookmark bookmark = store.XmlDeserialize<Bookmark>(MakeFilePath(presentationId));
             // A missing or unreadable file gives the same result as the default position.
             if (bookmark == null)
-                return 0.0;
+                return DefaultPositionValue;
             // Clamps a stored value, for example -5 becomes 0, into the allowed range.
             return Math.Min(Math.Max(bookmark.Position, MinimumPositionValue), MaximumPositionValue);
         }
