@@ -166,14 +166,14 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 if (stackingParams != null && slides.Count > stackingParams.MinimumToTrigger)
                 {
                     var current = new SlideItem(slides, 0);
-                    double firstSlideTime = current.FirstSlide.Time;
+                    double previousSlideTime = current.FirstSlide.Time;
                     stackedSlides.Add(current);
                     for (int index = 1; index < slides.Count; index++)
                     {
                         // The gap is measured from the previous slide, not from the first slide of
                         // the stack, so a slowly spaced chain can keep growing until MaxItems is
                         // reached.
-                        if (slides[index].Time - firstSlideTime > stackingParams.Threshold || current.Range >= stackingParams.MaxItems)
+                        if (slides[index].Time - previousSlideTime > stackingParams.Threshold || current.Range >= stackingParams.MaxItems)
                         {
                             current = new SlideItem(slides, index);
                             stackedSlides.Add(current);
@@ -190,7 +190,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                             current.Range++;
                             current.Count++;
                         }
-                        firstSlideTime = slides[index].Time;
+                        previousSlideTime = slides[index].Time;
                     }
                 }
                 else
