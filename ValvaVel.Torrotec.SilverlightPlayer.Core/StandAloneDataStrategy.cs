@@ -160,11 +160,11 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
         public void GetLiveStatus(string playbackTicket, string id, Action<PresentationStatus> completedCallback)
         {
-            var varResult = new PresentationStatus
+            var result = new PresentationStatus
                                 {
                                     PlayStatus = PresentationPlayStatus.OnDemand
                                 };
-            completedCallback(varResult);
+            completedCallback(result);
         }
 
         public void GetLiveEvents(string playbackTicket, int startTime, int endTime, Action<List<TimelineEvent>> completedCallback)
