@@ -475,8 +475,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                 return;
             }
 
-            var errorText = message;
-            this.errorDialog.LoadError(title, errorText);
+            this.errorDialog.LoadError(title, message);
             this.gridErrorDialog.Visibility = Visibility.Visible;
 
             // Showing an error dialog moves the application to Ready, which also makes CanReload
@@ -1141,8 +1140,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             RetrieveViewOptions(this.view, () =>
             {
                 log.Append(LogLevel.Informational, "ViewOptions loaded.");
-                IView iView = this.view as IView;
-                iView.OptionsLoaded();
+                ((IView)this.view).OptionsLoaded();
 
                 if (this.ShowCover)
                 {
@@ -1714,8 +1712,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                             var fsPlayerView = (IPlayerView)this.fullScreenPlayer;
                             this.CopyOptions(fsPlayerView.Options, this.view.Options);
 
-                            IView fsPlayerView2 = (IView) fsPlayerView;
-                            fsPlayerView2.OptionsLoaded();
+                            ((IView)fsPlayerView).OptionsLoaded();
 
                             // The new view starts in Initializing and is given the current state
                             // once it is shown, below.
@@ -1742,7 +1739,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
                         var currentView = (IPlayerView)this.fullScreenPlayer;
                         this.viewModel.SwitchView(currentView);
                         currentView.SetApplicationState(this.appState);
-                        ((IPlayerView)this.fullScreenPlayer).Activate();
+                        currentView.Activate();
                     }
 
                     inFullScreenMode = true;
