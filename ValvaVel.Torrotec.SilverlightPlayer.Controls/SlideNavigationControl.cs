@@ -154,37 +154,37 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 		public ObservableCollection<SlideItem> Slides
 		{
 			get { return (ObservableCollection<SlideItem>)GetValue(SlidesProperty); }
-			set { SetValue(SlidesProperty, (ObservableCollection<SlideItem>)value); }
+			set { SetValue(SlidesProperty, value); }
 		}
 
 		public double NormalizedPosition
 		{
 			get { return (double)GetValue(NormalizedPositionProperty); }
-			set { SetValue(NormalizedPositionProperty, (double)value); }
+			set { SetValue(NormalizedPositionProperty, value); }
 		}
 
 		public double Duration
 		{
 			get { return (double)GetValue(DurationProperty); }
-			set { SetValue(DurationProperty, (double)value); }
+			set { SetValue(DurationProperty, value); }
 		}
 
 		public double LogicalScrollPosition
 		{
 			get { return (double)GetValue(LogicalScrollPositionProperty); }
-			set { SetValue(LogicalScrollPositionProperty, (double)value); }
+			set { SetValue(LogicalScrollPositionProperty, value); }
 		}
 
 		public double HorizontalMargin
 		{
 			get { return (double)GetValue(HorizontalMarginProperty); }
-			set { SetValue(HorizontalMarginProperty, (double)value); }
+			set { SetValue(HorizontalMarginProperty, value); }
 		}
 
 		public bool DisableSeek
 		{
 			get { return (bool)GetValue(DisableSeekProperty); }
-			set { SetValue(DisableSeekProperty, (bool)value); }
+			set { SetValue(DisableSeekProperty, value); }
 		}
 
 		public ISlide PreviewSlide
@@ -196,7 +196,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 		public bool SlidePreviewEnabled
 		{
 			get { return (bool)GetValue(SlidePreviewEnabledProperty); }
-			set { SetValue(SlidePreviewEnabledProperty, (bool)value); }
+			set { SetValue(SlidePreviewEnabledProperty, value); }
 		}
 
 		public Rect PreviewThumbnailArea
@@ -718,7 +718,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 				DoubleAnimationHelper.Animate(
 					this,
 					LogicalScrollPositionProperty,
-					(double)thumbnailIndex,
+					thumbnailIndex,
 					2 /* maxTime */,
 					DoubleAnimationHelper.SlidingInterpolation);
 
