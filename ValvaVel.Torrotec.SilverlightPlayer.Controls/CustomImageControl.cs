@@ -292,8 +292,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
         {
             try
             {
-                var borderRectangle = BorderRectangle;
-                if (e.GetPosition(borderRectangle).Y < 0)
+                if (e.GetPosition(BorderRectangle).Y < 0)
                 {
                     if (this.StackState != StackVisibility.Hidden)
                     {

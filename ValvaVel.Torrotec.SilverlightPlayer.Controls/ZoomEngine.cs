@@ -322,9 +322,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             // 1600x900 give min(0.5, 0.667) = 0.5.
             newLevels.Add(new ZoomLevel(smallerFactor));
 
-            var equals = this.standardZoomLevels;
-
-            foreach (var zl in equals)
+            foreach (var zl in this.standardZoomLevels)
             {
                 // For example, with fit 0.5 the levels 0.75, 1.0, 1.5 and 2.0 follow.
                 var matchesAdaptedSize = zl.Factor > (smallerFactor * 1.2);
