@@ -405,10 +405,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             var parts = text.Split(':').ToList();
             foreach (var p in parts)
             {
-                int p1;
+                int number;
                 // Every colon-separated part must be an integer. An empty part, as in "1::30" or a
                 // trailing colon, fails here and returns -1.
-                if (!int.TryParse(p, out p1))
+                if (!int.TryParse(p, out number))
                 {
                     return -1;
                 }

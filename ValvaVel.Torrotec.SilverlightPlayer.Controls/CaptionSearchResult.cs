@@ -192,20 +192,20 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 
         public static Run MakeNormalRun(string text, Brush normalBrush)
         {
-            Run run1 = new Run();
-            run1.Text = text;
-            run1.Foreground = normalBrush;
-            return run1;
+            Run run = new Run();
+            run.Text = text;
+            run.Foreground = normalBrush;
+            return run;
         }
 
         public static Run MakeHighlightRun(string text, Brush highlightBrush)
         {
-            Run run1 = new Run();
-            run1.Text = text;
-            run1.Foreground = highlightBrush;
-            run1.FontWeight = FontWeights.Bold;
+            Run run = new Run();
+            run.Text = text;
+            run.Foreground = highlightBrush;
+            run.FontWeight = FontWeights.Bold;
 
-            return run1;
+            return run;
         }
 
         /// <summary>

@@ -63,28 +63,28 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
                 LogInHandler logInHandler;
                 // Lock-free subscribe: retries until no other thread swapped the handler list
                 // between reading and writing it.
-                LogInHandler logInHandler2 = logInHandlers;
+                LogInHandler currentHandlers = logInHandlers;
                 do
                 {
-                    logInHandler = logInHandler2;
-                    LogInHandler value2 = (LogInHandler)Delegate.Combine(logInHandler, value);
-                    logInHandler2 = System.Threading.Interlocked.CompareExchange(ref logInHandlers, value2, logInHandler);
+                    logInHandler = currentHandlers;
+                    LogInHandler newHandlers = (LogInHandler)Delegate.Combine(logInHandler, value);
+                    currentHandlers = System.Threading.Interlocked.CompareExchange(ref logInHandlers, newHandlers, logInHandler);
                 }
-                while (logInHandler2 != logInHandler);
+                while (currentHandlers != logInHandler);
             }
             remove
             {
                 // Same compare-and-swap retry as add, so concurrent removals never lose a
                 // subscriber.
                 LogInHandler logInHandler;
-                LogInHandler logInHandler2 = logInHandlers;
+                LogInHandler currentHandlers = logInHandlers;
                 do
                 {
-                    logInHandler = logInHandler2;
-                    LogInHandler value2 = (LogInHandler)Delegate.Remove(logInHandler, value);
-                    logInHandler2 = System.Threading.Interlocked.CompareExchange(ref logInHandlers, value2, logInHandler);
+                    logInHandler = currentHandlers;
+                    LogInHandler newHandlers = (LogInHandler)Delegate.Remove(logInHandler, value);
+                    currentHandlers = System.Threading.Interlocked.CompareExchange(ref logInHandlers, newHandlers, logInHandler);
                 }
-                while (logInHandler2 != logInHandler);
+                while (currentHandlers != logInHandler);
             }
         }
 

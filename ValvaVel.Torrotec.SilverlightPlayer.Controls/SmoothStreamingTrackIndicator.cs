@@ -225,8 +225,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 
         private string FormatBitrate(ulong rate)
         {
-            double b = 1000;
-            double mb = b * 1000;
+            double kb = 1000;
+            double mb = kb * 1000;
 
             // Rates use decimal units: 1,500,000 becomes 1.5 in the Mbps format and 800,000
             // becomes 800 in the Kbps format.
@@ -236,7 +236,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             }
             else
             {
-                return string.Format(strings.SmoothStreamingTrackIndicator.KbpsFormat, rate / b);
+                return string.Format(strings.SmoothStreamingTrackIndicator.KbpsFormat, rate / kb);
             }
         }
 
