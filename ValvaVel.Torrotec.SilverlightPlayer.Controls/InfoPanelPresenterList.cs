@@ -155,8 +155,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
         {
             // Every property registered with this callback belongs to this type, so the cast
             // matches whenever the property system calls it.
-            var unitBar = d as InfoPanelPresenterList;
-            unitBar.OnDependencyPropertyChanged(e);
+            var presenterList = d as InfoPanelPresenterList;
+            presenterList.OnDependencyPropertyChanged(e);
         }
 
         private void OnDependencyPropertyChanged(DependencyPropertyChangedEventArgs e)

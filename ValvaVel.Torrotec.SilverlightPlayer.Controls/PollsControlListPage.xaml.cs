@@ -139,8 +139,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
         /// </summary>
         static void OnPollsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var pages = d as PollsControlListPage;
-            pages.MassageLayout();
+            var page = d as PollsControlListPage;
+            page.MassageLayout();
         }
 
         /// <summary>

@@ -760,10 +760,10 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
 					// This is the deadline minus the post-mouse-off lag, in ticks. The press is
 					// ignored while more than that lag remains on the deadline, which is the case
 					// during inertia after a drag.
-					long millisecondsPassed = disablePositionUpdateUntil.Ticks -
+					long lagStartTicks = disablePositionUpdateUntil.Ticks -
 												(long)(SlideNavigationControl.UpdateDisableLagAfterMouseOffThumb * TimeSpan.TicksPerSecond);
 
-					if (DateTime.Now.Ticks < millisecondsPassed)
+					if (DateTime.Now.Ticks < lagStartTicks)
 					{
 						ignoreNextClick = true;
 					}

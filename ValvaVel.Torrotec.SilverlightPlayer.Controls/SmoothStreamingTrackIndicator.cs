@@ -197,8 +197,8 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Controls
             // its right. Raising one bar can then raise the bars before it.
             for(int i = totalBars - 2; i >= 0; --i)
             {
-                int doubleHeightPrev = (int) Math.Ceiling(barHeights[i + 1] / 2.0);
-                barHeights[i] = barHeights[i] < doubleHeightPrev ? doubleHeightPrev : barHeights[i];
+                int halfNextHeight = (int) Math.Ceiling(barHeights[i + 1] / 2.0);
+                barHeights[i] = barHeights[i] < halfNextHeight ? halfNextHeight : barHeights[i];
             }
 
             return barHeights;
