@@ -336,7 +336,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer
 				textBlock.VerticalAlignment = VerticalAlignment.Center;
 				textBlock.TextWrapping = TextWrapping.Wrap;
 				textBlock.FontWeight = FontWeights.Bold;
-				textBlock.Foreground = new SolidColorBrush(Color.FromArgb((byte) 128, 255, 255, 255));
+				textBlock.Foreground = new SolidColorBrush(Color.FromArgb(128, 255, 255, 255));
 				textBlock.Text = message;
 				
 				errorScreen = textBlock;
