@@ -95,9 +95,9 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Interop
                     var zipStream = new StreamResourceInfo(xapStream, "application/binary");
                     StreamResourceInfo dllStream = Application.GetResourceStream(zipStream, new Uri(reader.Value, UriKind.Relative));
                     var assemblyPart = new AssemblyPart();
-                    var assemblyPartStream = assemblyPart.Load(dllStream.Stream);
+                    var assembly = assemblyPart.Load(dllStream.Stream);
                     // Add throws if the manifest lists the same Source twice.
-                    AssemblyDictionary.Add(reader.Value, assemblyPartStream);
+                    AssemblyDictionary.Add(reader.Value, assembly);
                 }
             }
         }
