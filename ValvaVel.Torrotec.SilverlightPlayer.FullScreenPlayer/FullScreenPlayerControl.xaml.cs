@@ -326,7 +326,6 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.FullScreenPlayer
 
         private void FullScreenPlayerControl_KeyDown(object sender, KeyEventArgs e)
         {
-            var source = e.OriginalSource;
             this.GoActive();
         }
         private void FullScreenPlayerControl_MouseMove(object sender, MouseEventArgs e)
