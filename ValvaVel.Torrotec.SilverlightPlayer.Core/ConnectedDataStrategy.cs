@@ -23,7 +23,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
             this.getServiceUri = getServiceUri;
         }
 
-        #region IPlayerDataService methods
+        #region IPlayerDataStrategy methods
 
         public void LoadManifest(Uri manifestUri, string playbackTicket, Action<Manifest> completedCallback)
         {

@@ -12,7 +12,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
     /// </summary>
     public class SkinPreviewDataStrategy : IPlayerDataStrategy
     {
-        #region IPlayerDataService methods
+        #region IPlayerDataStrategy methods
 
         private const string InteractivityNotSupportedExceptionMessage = "Interactivity features are not supported in skin preview mode.";
         private Strings strings = new Strings();

@@ -17,7 +17,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
     /// </summary>
     public class StandAloneDataStrategy : IPlayerDataStrategy
     {
-        #region IPlayerDataService methods and supporting classes
+        #region IPlayerDataStrategy methods and supporting classes
 
         // NOTE: For stand-alone mode, need to communicate with HTML host page via script.
         //       To expose the Silverlight app to this method of interaction, the
@@ -122,7 +122,7 @@ namespace ValvaVel.Torrotec.SilverlightPlayer.Core
 
         #endregion
 
-        #region IPlayerDataService methods
+        #region IPlayerDataStrategy methods
 
         public void LoadManifest(Uri manifestUri, string playbackTicket, Action<Manifest> completedCallback)
         {
